@@ -1,0 +1,12 @@
+namespace DeviceModel.Functions.ProtocolMapping
+{
+    public enum Connectionstate
+    {
+        Idle,
+        Active,
+        Aborted,
+        Disposed
+    }
+
+    public delegate void TriggerActivationLoop();
+}
