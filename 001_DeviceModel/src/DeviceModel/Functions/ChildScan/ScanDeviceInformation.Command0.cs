@@ -398,46 +398,4 @@ namespace DeviceModel.Functions.ChildScan
             return str;
         }
     }
-
-    #region Command 0 structs
-
-    // do not change the order of the structure information!! ----
-
-    /// <summary>
-    /// Response data of command number 0
-    /// (translation of the Native code header...)
-    /// </summary>
-    struct CMD0DeviceInformation
-    {
-        /// <summary>
-        /// Fields are mapped in declaration order by Marshal.PtrToStructure, so reordering, adding
-        /// or removing a field shifts every later value.
-        /// </summary>
-        byte HARTExpDevCode;
-        byte HARTReqPreambles;
-        public byte HARTUnivCmdCode;
-        byte HARTTransSpecCmd;
-        //byte[2] device specific command rev or 254 for universal commands
-        public byte HARTSoftwareRevision;
-        public byte HARTHardwareRevision;
-        // 0: physical signaling code - 3:extended field device status - 5:write protected - 6:device spec. status external controls -7:maintenance available
-        public byte HARTFlags;
-        public byte HARTManufID;
-        public byte HARTDeviceType;
-        byte HARTAddrManuDes; // address manufacturer designated
-        // these two together specify the expanded device type byte
-        // ((DevTypeCmd0 & 192) << 2) | DevTypeCmd0;
-        // 2500 - 2699
-        byte HARTDevProfile; // lower 124 non-field device
-        // 6500 - 6699
-        byte HARTDevRev;
-        public byte HARTTransSpecRev;
-        /// <summary>
-        /// This is the last field, so it must stay after HARTTransSpecRev to line up with the
-        /// payload.
-        /// </summary>
-        public uint HARTDeviceIDNumber;
-    }
-
-    #endregion
 }

@@ -14,6 +14,17 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
 
     internal class AssetGetHartDeviceInformation
     {
+        /// <summary>
+        /// Builds the Get HART Device Information request (service 0x5E) to the channel's instance
+        /// of the asset class. Its only data byte is the channel instance, which the reply echoes.
+        /// </summary>
+        public static TransactionRequestBase[] GetTransactionRequest(ConnectionInformation connectionInformation)
+        {
+            byte[] data = new byte[] { connectionInformation.InstanceId };
+
+            return new TransactionRequestBase[] { new DataExchangeRequest(Translator.SERVICE_CODE.ASSET_HART_GET_DEVICE_INFORMATION,
+                new CIPObjectAddress(Translator.CLASSID, connectionInformation.InstanceId), data) };
+        }
 
         /// <summary>
         /// Deserializes Response

@@ -15,6 +15,18 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
     {
         public const byte PASS_THROUGHT_QUERY_COMMAND = 0x08;
 
+        /// <summary>
+        /// Builds the HART pass-through query request (service 0x60): channel instance, query
+        /// command and the command handle returned by the pass-through init.
+        /// </summary>
+        public static TransactionRequestBase[] GetTransactionRequest(ConnectionInformation connectionInformation, byte commandHandle)
+        {
+            byte[] data = new byte[] { connectionInformation.InstanceId, PASS_THROUGHT_QUERY_COMMAND, commandHandle };
+
+            return new TransactionRequestBase[] { new DataExchangeRequest(Translator.SERVICE_CODE.ASSET_HART_PASS_THROUGH_QUERY,
+                new CIPObjectAddress(Translator.CLASSID, connectionInformation.InstanceId), data) };
+        }
+
         public static object DeserializeResponse(ConnectionInformation connectionInformation, CommunicationData communicationDataResponse)
         {
             object retVal = null;
