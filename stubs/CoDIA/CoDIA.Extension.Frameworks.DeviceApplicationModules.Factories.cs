@@ -1,0 +1,11 @@
+// Stand-in for the CoDIA framework: CoDIA.Extension.Frameworks.DeviceApplicationModules.Factories (imported by the parts; no type of it is used).
+
+namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.Factories
+{
+    /// <summary>
+    /// Keeps the namespace present in the compiled stand-in library.
+    /// </summary>
+    public static class NamespaceMarker_CoDIA_Extension_Frameworks_DeviceApplicationModules_Factories
+    {
+    }
+}

@@ -1,0 +1,187 @@
+// Stand-in for the CoDIA framework: CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuilder.Interfaces.Attributes (members the parts call).
+using System;
+
+namespace CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuilder.Interfaces.Attributes
+{
+    /// <summary>
+    /// Marks the static main port class of a module.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public class StaticMainPortAttribute : Attribute
+    {
+        public StaticMainPortAttribute()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Marks the dataset class of a module.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public class DatasetAttribute : Attribute
+    {
+        public DatasetAttribute()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Marks a dynamic port class: the port name other modules require it by, and its name.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public class PortDefinitionAttribute : Attribute
+    {
+        public PortDefinitionAttribute(string portName, string portClassName)
+        {
+            PortName = portName;
+            PortClassName = portClassName;
+        }
+
+        public string PortName
+        {
+            get; private set;
+        }
+
+        public string PortClassName
+        {
+            get; private set;
+        }
+    }
+
+    /// <summary>
+    /// A service the port provides: the host calls the port's public GetService(client) with a
+    /// client of type ClientInterface and hands the returned server (ServerInterface) to the
+    /// requiring port.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+    public class ProvidedServiceAttribute : Attribute
+    {
+        public ProvidedServiceAttribute(Type serverInterface, Type clientInterface)
+        {
+            ServerInterface = serverInterface;
+            ClientInterface = clientInterface;
+        }
+
+        public Type ServerInterface
+        {
+            get; private set;
+        }
+
+        public Type ClientInterface
+        {
+            get; private set;
+        }
+    }
+
+    /// <summary>
+    /// A service the port requires: from port PortName of a module of type ModuleType, known to
+    /// the port as PortAlias.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+    public class RequiredServiceAttribute : Attribute
+    {
+        public RequiredServiceAttribute(string moduleType, string portName, string portAlias, Type serviceInterface)
+        {
+            ModuleType = moduleType;
+            PortName = portName;
+            PortAlias = portAlias;
+            ServiceInterface = serviceInterface;
+        }
+
+        public string ModuleType
+        {
+            get; private set;
+        }
+
+        public string PortName
+        {
+            get; private set;
+        }
+
+        public string PortAlias
+        {
+            get; private set;
+        }
+
+        public Type ServiceInterface
+        {
+            get; private set;
+        }
+    }
+
+    /// <summary>
+    /// A required service that may be missing.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+    public class OptionallyRequiredServiceAttribute : Attribute
+    {
+        public OptionallyRequiredServiceAttribute(string moduleType, string portName, string portAlias, Type serviceInterface)
+        {
+            ModuleType = moduleType;
+            PortName = portName;
+            PortAlias = portAlias;
+            ServiceInterface = serviceInterface;
+        }
+
+        public OptionallyRequiredServiceAttribute(string portAlias, Type serviceInterface)
+            : this(null, null, portAlias, serviceInterface)
+        {
+        }
+
+        public string ModuleType
+        {
+            get; private set;
+        }
+
+        public string PortName
+        {
+            get; private set;
+        }
+
+        public string PortAlias
+        {
+            get; private set;
+        }
+
+        public Type ServiceInterface
+        {
+            get; private set;
+        }
+    }
+
+    /// <summary>
+    /// A service the main port requests at run time (Sequence_GetDynamicServices) and releases
+    /// again (Sequence_ReleaseDynamicServices).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+    public class DynamicRequiredServiceAttribute : Attribute
+    {
+        public DynamicRequiredServiceAttribute(string moduleType, string portName, string portAlias, Type serviceInterface)
+        {
+            ModuleType = moduleType;
+            PortName = portName;
+            PortAlias = portAlias;
+            ServiceInterface = serviceInterface;
+        }
+
+        public string ModuleType
+        {
+            get; private set;
+        }
+
+        public string PortName
+        {
+            get; private set;
+        }
+
+        public string PortAlias
+        {
+            get; private set;
+        }
+
+        public Type ServiceInterface
+        {
+            get; private set;
+        }
+    }
+}

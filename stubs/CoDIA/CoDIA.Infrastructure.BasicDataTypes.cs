@@ -1,0 +1,11 @@
+// Stand-in for the CoDIA framework: CoDIA.Infrastructure.BasicDataTypes (imported by the parts; no type of it is used).
+
+namespace CoDIA.Infrastructure.BasicDataTypes
+{
+    /// <summary>
+    /// Keeps the namespace present in the compiled stand-in library.
+    /// </summary>
+    public static class NamespaceMarker_CoDIA_Infrastructure_BasicDataTypes
+    {
+    }
+}

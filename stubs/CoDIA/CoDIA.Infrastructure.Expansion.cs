@@ -1,0 +1,11 @@
+// Stand-in for the CoDIA framework: CoDIA.Infrastructure.Expansion (imported by the parts; no type of it is used).
+
+namespace CoDIA.Infrastructure.Expansion
+{
+    /// <summary>
+    /// Keeps the namespace present in the compiled stand-in library.
+    /// </summary>
+    public static class NamespaceMarker_CoDIA_Infrastructure_Expansion
+    {
+    }
+}

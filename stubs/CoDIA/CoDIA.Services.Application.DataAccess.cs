@@ -1,0 +1,11 @@
+// Stand-in for the CoDIA framework: CoDIA.Services.Application.DataAccess (imported by the parts; no type of it is used).
+
+namespace CoDIA.Services.Application.DataAccess
+{
+    /// <summary>
+    /// Keeps the namespace present in the compiled stand-in library.
+    /// </summary>
+    public static class NamespaceMarker_CoDIA_Services_Application_DataAccess
+    {
+    }
+}
