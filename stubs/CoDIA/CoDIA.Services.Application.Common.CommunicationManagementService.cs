@@ -1,7 +1,7 @@
 // Stand-in for the CoDIA framework: CoDIA.Services.Application.Common.CommunicationManagementService (only imported by the parts; no member used).
 namespace CoDIA.Services.Application.Common.CommunicationManagementService
 {
-    internal static class NamespacePlaceholder
+    public static class NamespacePlaceholder
     {
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the CoDIA framework: CoDIA.Services.Application.Communication.CommunicationChannelService (only imported by the parts; no member used).
 namespace CoDIA.Services.Application.Communication.CommunicationChannelService
 {
-    internal static class NamespacePlaceholder
+    public static class NamespacePlaceholder
     {
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the CoDIA framework: CoDIA.Services.Application.Communication.OperationService (only imported by the parts; no member used).
 namespace CoDIA.Services.Application.Communication.OperationService
 {
-    internal static class NamespacePlaceholder
+    public static class NamespacePlaceholder
     {
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the CoDIA framework: CoDIA.Services.Implementation.Clients.Extension.Fdt.Communication.TransactionManagementService (only imported by the parts; no member used).
 namespace CoDIA.Services.Implementation.Clients.Extension.Fdt.Communication.TransactionManagementService
 {
-    internal static class NamespacePlaceholder
+    public static class NamespacePlaceholder
     {
     }
 }
