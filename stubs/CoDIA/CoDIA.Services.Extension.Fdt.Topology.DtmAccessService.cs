@@ -1,7 +1,6 @@
 // Stand-in for the CoDIA framework: CoDIA.Services.Extension.Fdt.Topology.DtmAccessService (members the parts call).
 using CoDIA.Infrastructure.Exceptions;
 using CoDIA.Services.AbstractService;
-using CoDIA.Services.Extension.Fdt.Topology;
 
 namespace CoDIA.Services.Extension.Fdt.Topology.DtmAccessService
 {

@@ -1,7 +1,7 @@
 // Stand-in for the CoDIA framework: CoDIA.Services.Implementation.Clients.Extension.Fdt.Topology.ChannelSubTopology2Service (only imported by the parts; no member used).
 namespace CoDIA.Services.Implementation.Clients.Extension.Fdt.Topology.ChannelSubTopology2Service
 {
-    internal static class NamespacePlaceholder
+    public static class NamespacePlaceholder
     {
     }
 }
