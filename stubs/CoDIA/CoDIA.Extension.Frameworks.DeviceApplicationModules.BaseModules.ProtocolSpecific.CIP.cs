@@ -33,7 +33,6 @@ namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.BaseModules.Protoc
         /// <summary>
         /// Port alias of the messaging service.
         /// </summary>
-        public const string MessagingPortAlias = "Messaging";
 
         private readonly BaseSubscriptionClient _busParameterSubscriptionClient = new BaseSubscriptionClient();
         private readonly DataAccessClient _busParameterDataAccessClient = new DataAccessClient();
@@ -53,14 +52,6 @@ namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.BaseModules.Protoc
         public object Dataset
         {
             get { return ModuleDataset; }
-        }
-
-        /// <summary>
-        /// The bound messaging server ("Messaging"), or null.
-        /// </summary>
-        public IMessagingServer MessagingServer
-        {
-            get { return RequiredServices.GetService(MessagingPortAlias, typeof(IMessagingServer)) as IMessagingServer; }
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace ZenbeFen.Components.CoDIA.DeviceModel
 
         private ITransactionManagementServer _transactionManagementServer;
         private IMessagingServer _messagingServer;
-        public new IMessagingServer MessagingServer { get { return _messagingServer; } } // read by ChannelSubToplogyPort
+        public IMessagingServer MessagingServer { get { return _messagingServer; } } // read by ChannelSubToplogyPort
 
         /// <summary>
         /// Set from the required services during InitializeServicesRequest, so it is null before
