@@ -12,6 +12,7 @@ using CoDIA.Services.Application.DataAccess.DataAccessService;
 using CoDIA.Services.Application.UserInteraction.FunctionExecutionService;
 using CoDIA.Services.Application.DataAccess.BaseSubscriptionService;
 using CoDIA.Infrastructure.Text.xml;
+using TemplateBasedXmlBuilder = CoDIA.Infrastructure.Text.xml.TemplateBasedXmlBuilder;
 
 namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
 {
