@@ -1,7 +1,11 @@
-// Stand-in for the CoDIA framework: CoDIA.Services.Extension.NSDevice (only imported by the parts; no member used).
+// Stand-in for the CoDIA framework: CoDIA.Services.Extension.NSDevice (imported by the parts; no type of it is used).
+
 namespace CoDIA.Services.Extension.NSDevice
 {
-    internal static class NamespacePlaceholder
+    /// <summary>
+    /// Keeps the namespace present in the compiled stand-in library.
+    /// </summary>
+    public static class NamespaceMarker_CoDIA_Services_Extension_NSDevice
     {
     }
 }

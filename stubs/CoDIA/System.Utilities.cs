@@ -1,7 +1,11 @@
-// Stand-in for the CoDIA framework: System.Utilities (only imported by the parts; no member used).
+// Stand-in for the CoDIA framework: System.Utilities (imported by the parts; no type of it is used).
+
 namespace System.Utilities
 {
-    internal static class NamespacePlaceholder
+    /// <summary>
+    /// Keeps the namespace present in the compiled stand-in library.
+    /// </summary>
+    public static class NamespaceMarker_System_Utilities
     {
     }
 }
