@@ -30,10 +30,6 @@ namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.BaseModules.Protoc
         /// </summary>
         public const string BusParameterDataPortAlias = "BusParameterData";
 
-        /// <summary>
-        /// Port alias of the messaging service.
-        /// </summary>
-
         private readonly BaseSubscriptionClient _busParameterSubscriptionClient = new BaseSubscriptionClient();
         private readonly DataAccessClient _busParameterDataAccessClient = new DataAccessClient();
         private DataObjectsMirror _parameterAdapterMirror;
