@@ -1,0 +1,12 @@
+// Stand-in for the CoDIA framework: CoDIA.Services.Application.Export.ImportService (members the parts call).
+// The parts only import this namespace; no type of it is used.
+
+namespace CoDIA.Services.Application.Export.ImportService
+{
+    /// <summary>
+    /// Gives the namespace a type, so that it exists in the assembly's metadata.
+    /// </summary>
+    internal static class NamespaceMarker
+    {
+    }
+}
