@@ -151,6 +151,21 @@ namespace ZenbeFen.Components.CIPBasedAdapter
         #region ITransactionManagementClient Members
 
         /// <summary>
+        /// The device application's client: every answer and every translated notification goes
+        /// to it. Setting it attaches the notification handlers to ClientForServer.
+        /// </summary>
+        public ITransactionManagementClient Client
+        {
+            set
+            {
+                DbC.RequireParameterNotNull(this, value);
+
+                _client = value;
+                RegisterNotification();
+            }
+        }
+
+        /// <summary>
         /// Implements the transaction management service client interface.
         /// </summary>
         public TransactionManagementClient ClientForServer
@@ -1247,6 +1262,31 @@ namespace ZenbeFen.Components.CIPBasedAdapter
         private void LockStateChangedNotificationFunction(ConnectionHandle handle, bool newLockState)
         {
             DbC.Fail(this, "Not Implemented yet");
+        }
+
+        /// <summary>
+        /// Attaches the four handlers to the notifications of ClientForServer. They are detached
+        /// first, so a repeated call does not attach them twice.
+        /// </summary>
+        private void RegisterNotification()
+        {
+            UnregisterNotification();
+            _clientForServer.ConnectionClosing += new ConnectionClosingNotificationHandler(CloseConnectionNotificationFunction);
+            _clientForServer.ConnectionAborted += new ConnectionAbortedNotificationHandler(AbortConnectionNotificationFunction);
+            _clientForServer.ProtectedStateChanged += new ProtectedStateChangedNotificationHandler(ProtectedStateChangedNotificationFunction);
+            _clientForServer.LockStateChanged += new LockStateChangedNotificationHandler(LockStateChangedNotificationFunction);
+        }
+
+        /// <summary>
+        /// Detaches the handlers, so that no notification of the parent reaches the device
+        /// application any more.
+        /// </summary>
+        public void UnregisterNotification()
+        {
+            _clientForServer.ConnectionClosing -= new ConnectionClosingNotificationHandler(CloseConnectionNotificationFunction);
+            _clientForServer.ConnectionAborted -= new ConnectionAbortedNotificationHandler(AbortConnectionNotificationFunction);
+            _clientForServer.ProtectedStateChanged -= new ProtectedStateChangedNotificationHandler(ProtectedStateChangedNotificationFunction);
+            _clientForServer.LockStateChanged -= new LockStateChangedNotificationHandler(LockStateChangedNotificationFunction);
         }
 
         #endregion CommunicationManagementClient Event Functions

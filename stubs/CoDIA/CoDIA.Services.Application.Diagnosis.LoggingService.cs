@@ -1,12 +1,11 @@
-// Stand-in for the CoDIA framework: CoDIA.Services.Application.Diagnosis.LoggingService (members the parts call).
-// The parts only import this namespace; no type of it is used.
+// Stand-in for the CoDIA framework: CoDIA.Services.Application.Diagnosis.LoggingService (imported by the parts; no type of it is used).
 
 namespace CoDIA.Services.Application.Diagnosis.LoggingService
 {
     /// <summary>
-    /// Gives the namespace a type, so that it exists in the assembly's metadata.
+    /// Keeps the namespace present in the compiled stand-in library.
     /// </summary>
-    internal static class NamespaceMarker
+    public static class NamespaceMarker_CoDIA_Services_Application_Diagnosis_LoggingService
     {
     }
 }

@@ -61,90 +61,90 @@ namespace CoDIA.Services.Extension.Fdt.Application.Communication.FdtCommunicatio
 
     public class OnConnectResponseRequestData
     {
-        public OnConnectResponseRequestData(string xml)
+        public OnConnectResponseRequestData(string xmlDocument)
         {
-            Xml = xml;
+            XmlDocument = xmlDocument;
         }
 
         /// <summary>The FDT communication XML document.</summary>
-        public string Xml { get; private set; }
+        public string XmlDocument { get; private set; }
     }
 
     public class OnDisconnectResponseRequestData
     {
-        public OnDisconnectResponseRequestData(string xml)
+        public OnDisconnectResponseRequestData(string xmlDocument)
         {
-            Xml = xml;
+            XmlDocument = xmlDocument;
         }
 
         /// <summary>The FDT communication XML document.</summary>
-        public string Xml { get; private set; }
+        public string XmlDocument { get; private set; }
     }
 
     public class OnTransactionResponseRequestData
     {
-        public OnTransactionResponseRequestData(string xml)
+        public OnTransactionResponseRequestData(string xmlDocument)
         {
-            Xml = xml;
+            XmlDocument = xmlDocument;
         }
 
         /// <summary>The FDT communication XML document.</summary>
-        public string Xml { get; private set; }
+        public string XmlDocument { get; private set; }
     }
 
     public class OnAbortRequestData
     {
-        public OnAbortRequestData(string xml)
+        public OnAbortRequestData(string xmlDocument)
         {
-            Xml = xml;
+            XmlDocument = xmlDocument;
         }
 
         /// <summary>The FDT communication XML document.</summary>
-        public string Xml { get; private set; }
+        public string XmlDocument { get; private set; }
     }
 
     public class ConnectRequestRequestData
     {
-        public ConnectRequestRequestData(string xml)
+        public ConnectRequestRequestData(string xmlDocument)
         {
-            Xml = xml;
+            XmlDocument = xmlDocument;
         }
 
         /// <summary>The FDT communication XML document.</summary>
-        public string Xml { get; private set; }
+        public string XmlDocument { get; private set; }
     }
 
     public class DisconnectRequestRequestData
     {
-        public DisconnectRequestRequestData(string xml)
+        public DisconnectRequestRequestData(string xmlDocument)
         {
-            Xml = xml;
+            XmlDocument = xmlDocument;
         }
 
         /// <summary>The FDT communication XML document.</summary>
-        public string Xml { get; private set; }
+        public string XmlDocument { get; private set; }
     }
 
     public class TransactionRequestRequestData
     {
-        public TransactionRequestRequestData(string xml)
+        public TransactionRequestRequestData(string xmlDocument)
         {
-            Xml = xml;
+            XmlDocument = xmlDocument;
         }
 
         /// <summary>The FDT communication XML document.</summary>
-        public string Xml { get; private set; }
+        public string XmlDocument { get; private set; }
     }
 
     public class AbortRequestData
     {
-        public AbortRequestData(string xml)
+        public AbortRequestData(string xmlDocument)
         {
-            Xml = xml;
+            XmlDocument = xmlDocument;
         }
 
         /// <summary>The FDT communication XML document.</summary>
-        public string Xml { get; private set; }
+        public string XmlDocument { get; private set; }
     }
 
     #endregion

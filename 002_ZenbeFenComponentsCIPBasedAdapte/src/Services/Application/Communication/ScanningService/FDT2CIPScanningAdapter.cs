@@ -1,0 +1,186 @@
+using System;
+
+using CoDIA.Infrastructure.AsynchronousExecution;
+using CoDIA.Infrastructure.AsynchronousExecution.Implementation;
+using CoDIA.Infrastructure.Exceptions;
+using CoDIA.Infrastructure.Logging;
+using CoDIA.Services.Application.Communication.ScanningService;
+using CoDIA.Services.Implementation.Clients.Application.Communication.ScanningService;
+
+namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication.ScanningService
+{
+    /// <summary>
+    /// Scanning half of the FDT2CIPBasedAdapter: scan requests of the scanning client go to the
+    /// scanning server with the request identifier of their own sequence; the answers come back
+    /// through ScanningClientForServer and are handed to the scanning client under its request
+    /// identifier. Scanning handles and found devices are passed on unchanged.
+    /// </summary>
+    public class FDT2CIPScanningAdapter : IScanningServer
+    {
+        #region Private Data Fields
+
+        /// <summary>
+        /// Scanning server the scans go to (may be null when not bound).
+        /// </summary>
+        IScanningServer _scanningServer;
+        ScanningClient _scanningClientForServer = new ScanningClient();
+        IScanningClient _scanningClient;
+
+        #endregion Private Data Fields
+
+        #region Properties
+
+        public IScanningServer ScanningServer
+        {
+            set { _scanningServer = value; }
+        }
+
+        public IScanningClient ScanningClient
+        {
+            set { _scanningClient = value; }
+        }
+
+        /// <summary>
+        /// The client the scanning server answers to.
+        /// </summary>
+        public ScanningClient ScanningClientForServer
+        {
+            get { return _scanningClientForServer; }
+        }
+
+        #endregion Properties
+
+        #region Notifications
+
+        /// <summary>
+        /// Attaches the end-of-scan handler to ScanningClientForServer; it is detached first, so a
+        /// repeated call does not attach it twice.
+        /// </summary>
+        public void RegisterScanningNotification()
+        {
+            _scanningClientForServer.ScanFinished -= new ScanFinishedNotificationHandler(ScanFinishedNotificationFunction);
+            _scanningClientForServer.ScanFinished += new ScanFinishedNotificationHandler(ScanFinishedNotificationFunction);
+        }
+
+        /// <summary>
+        /// Detaches the end-of-scan handler.
+        /// </summary>
+        public void UnregisterNotification()
+        {
+            _scanningClientForServer.ScanFinished -= new ScanFinishedNotificationHandler(ScanFinishedNotificationFunction);
+        }
+
+        private void ScanFinishedNotificationFunction(CoDIAException result, ScanningHandle handle, FoundDevicesInformation devices)
+        {
+            _scanningClient.ScanFinishedNotification(result, handle, devices);
+        }
+
+        #endregion Notifications
+
+        #region IScanningServer Members
+
+        public void StartScanRequest(int requestId)
+        {
+            LogTrace.Communication.Enter(this, "StartScanRequest", requestId);
+            Sequence_ForwardScanRequest(null,
+                delegate(int serverRequestId) { _scanningServer.StartScanRequest(serverRequestId); },
+                delegate(AsyncResult result)
+                {
+                    ScanningClientData.StartScanResponse response = (ScanningClientData.StartScanResponse)result;
+                    _scanningClient.StartScanResponse(requestId, response.ResponseCode, response.Handle);
+                });
+            LogTrace.Communication.TerminateNormally(this, "StartScanRequest");
+        }
+
+        public void StartScanRequest(int requestId, ScanParameters parameters)
+        {
+            LogTrace.Communication.Enter(this, "StartScanRequest", requestId, parameters);
+            Sequence_ForwardScanRequest(null,
+                delegate(int serverRequestId) { _scanningServer.StartScanRequest(serverRequestId, parameters); },
+                delegate(AsyncResult result)
+                {
+                    ScanningClientData.StartScanResponse response = (ScanningClientData.StartScanResponse)result;
+                    _scanningClient.StartScanResponse(requestId, response.ResponseCode, response.Handle);
+                });
+            LogTrace.Communication.TerminateNormally(this, "StartScanRequest");
+        }
+
+        public void CancelRequest(int requestId, ScanningHandle handle)
+        {
+            LogTrace.Communication.Enter(this, "CancelRequest", requestId, handle);
+            Sequence_ForwardScanRequest(null,
+                delegate(int serverRequestId) { _scanningServer.CancelRequest(serverRequestId, handle); },
+                delegate(AsyncResult result)
+                {
+                    ScanningClientData.CancelResponse response = (ScanningClientData.CancelResponse)result;
+                    _scanningClient.CancelResponse(requestId, response.ResponseCode, response.Handle);
+                });
+            LogTrace.Communication.TerminateNormally(this, "CancelRequest");
+        }
+
+        #endregion IScanningServer Members
+
+        #region Sequence Support
+
+        /// <summary>
+        /// A sequenced forward of one scan request.
+        /// </summary>
+        /// <remarks>
+        /// This sequence sends an RPC: 'request' (to the scanning server, with the context's request identifier).
+        /// This sequence waits for an RPC: the answer through ScanningClientForServer.
+        /// This sequence sends an RPC: 'response' (to the scanning client, with the client's request identifier).
+        /// </remarks>
+        void Sequence_ForwardScanRequest_Impl(SequenceContext context, Action<int> request, Action<AsyncResult> response)
+        {
+            if ((context.ExecutionPosition < 0))
+            {
+                throw new ExecutionNotStartedException();
+            }
+            context.ExecutionState = SequenceContext.SequenceExecutionState.Executing;
+            if ((context.ExecutionPosition != 1))
+            {
+                if ((context.ExecutionPosition > 1))
+                {
+                    throw new ExecutionFinishedException();
+                }
+                request(context.RequestIdentifier);
+                context.Yield();
+                // True: the answer is still to come, the sequence is resumed at position 1.
+                if (context.WaitForResponse(1))
+                {
+                    return;
+                }
+                context.BreakAfterYield = true;
+            }
+            response(context.ExecutionResult.Result);
+            context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
+        }
+
+        [SequenceImplementationFoundAttribute()]
+        private void Sequence_ForwardScanRequest_Proxy(SequenceContext context)
+        {
+            object[] _parameters = context.SequenceParameters;
+            Sequence_ForwardScanRequest_Impl(context, ((Action<int>)(_parameters[0])), ((Action<AsyncResult>)(_parameters[1])));
+        }
+
+        void Sequence_ForwardScanRequest(SequenceContext context, Action<int> request, Action<AsyncResult> response)
+        {
+            SequenceFunction _sequenceFunction = new SequenceFunction(Sequence_ForwardScanRequest_Proxy);
+            if ((context == null))
+            {
+                context = new SequenceContext();
+            }
+            if (context.IsDisposed())
+            {
+                throw new ObjectDisposedException("SequenceContext", "Sequence execution is already finished and SequenceContext object is disposed. Re-create the SequenceContext object or set it to null to start sequence again.");
+            }
+            context.ContextInformation.SequenceFunction = _sequenceFunction;
+            object[] _parameters = new object[2];
+            _parameters[0] = request;
+            _parameters[1] = response;
+            CoRoutine.ExecuteSequence(context, _parameters);
+        }
+
+        #endregion Sequence Support
+    }
+}
