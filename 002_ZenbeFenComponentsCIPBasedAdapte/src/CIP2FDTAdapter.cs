@@ -158,8 +158,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter
         {
             set
             {
-                DbC.RequireParameterNotNull(this, value);
-
                 _client = value;
                 RegisterNotification();
             }
