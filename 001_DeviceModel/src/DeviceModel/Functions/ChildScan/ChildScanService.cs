@@ -438,6 +438,7 @@ namespace DeviceModel.Functions.ChildScan
                 {
                     hartFoundDevicesInformation = new HartFoundDevicesInformation();
                     _scanningClient.ScanFinishedNotification(new ScanningCanceledException(), scanningHandle, hartFoundDevicesInformation);
+                    ContinueWaitingScanRequest();
                     context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
                     return;
                 }
@@ -530,6 +531,7 @@ namespace DeviceModel.Functions.ChildScan
                     // since there is no handle to close.
                     responseResult = new ScanningFailedException(context.ExecutionResult.Result.ResponseCode);
                     connectionFailed = true;
+                    scannedDeviceInformation = null;
                 }
                 else
                 {

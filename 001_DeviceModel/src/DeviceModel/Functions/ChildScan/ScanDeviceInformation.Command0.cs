@@ -247,7 +247,7 @@ namespace DeviceModel.Functions.ChildScan
                 //make sure we hav access to all the flags of the command
                 HartFlags = cmd0Data.HARTFlags;
 
-                DeviceId = cmd0Data.HARTDeviceIDNumber;
+                DeviceId = (uint)((bytes[9] << 16) | (bytes[10] << 8) | bytes[11]); // HART sends the id MSB first
                 // Only the low 24 bits of DeviceId are used for the address. For example,
                 // 0x00123456 gives Address1 0x12, Address2 0x34 and Address3 0x56.
                 Address1 = (byte) (DeviceId >> 16);

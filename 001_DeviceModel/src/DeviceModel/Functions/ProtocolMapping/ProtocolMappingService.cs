@@ -588,7 +588,7 @@ namespace DeviceModel.Functions.ProtocolMapping
             // fixed even if the next sequence runs synchronously.
             context.SetSequenceResult(returnValue);
             // the request is no longer pending
-            this._pendingConnectionRequests.Remove(context.RequestIdentifier);
+            this._pendingConnectionRequests.RemoveAll(id => id == context.RequestIdentifier);
 
             if (this._pendingConnectionRequests.Count > 0) // do we have a pending request
             {

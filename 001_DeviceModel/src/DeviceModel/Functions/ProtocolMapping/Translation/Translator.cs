@@ -69,8 +69,8 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
 
         Configuration.RetryBehaviorConfiguration _retryBehaviorConfiguration;
         /// <summary>
-        /// Counts retries of the current step. It is reset to 0 after a successful step, so each
-        /// step gets the full MaxRetryCount.
+        /// Counts retries of the current request. It is reset to 0 only after the device information
+        /// is read, so a query error that restarts at PassThroughInit keeps counting.
         /// </summary>
         uint retryCounter;
         /// <summary>
@@ -168,7 +168,7 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
                     }
                     else
                     {
-                        localizedMessage = Localization.LocalizedStrings.ProtocolMapping_Translation_CIPGeneralStatus(generalStatus);
+                        localizedMessage = Localization.LocalizedStrings.ProtocolMapping_Translation_CIPGeneralStatus(generalStatus) ?? Localization.LocalizedStrings.ProtocolMapping_Translation_NoResponse;
                     }
                     retVal = this.DetermineBehavior(BehaviorGroup.CIPGeneralStatus, generalStatus, localizedMessage);
                 }
@@ -247,7 +247,6 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
                                     // The init deserializer returns a boxed byte, so this unboxes
                                     // it.
                                     this._commandHandle = (byte)data;
-                                    retryCounter = 0;
                                     this._state = State.PassThroughQuery;
                                 }
                                 break;

@@ -201,7 +201,7 @@ namespace ZenbeFen.Components.CoDIA.DeviceModel
             base.InitializeServicesResponse();
 
             // call sequences that make the module "ready" after the initialized state
-            Sequence_InitializeServicesRequest(null);
+            Sequence_InitializeServicesRequest(new SequenceContext());
 
             // Done last, after the base response has set up ApplicationServer.
             ProtocolMappingService.SetApplicationServer(this.ApplicationServer, ModuleName);
