@@ -11,8 +11,10 @@ namespace FdtFrame
 {
     /// <summary>
     /// One HART device. Device file line: channel, manufacturer id, device type, device id, tag, and
-    /// optionally how it misbehaves: "silent" (never answers) or "busy=N" (the gateway reports the
-    /// device busy N times for each command before it answers). Numbers are decimal or 0x-hex.
+    /// optionally how it misbehaves: "silent" (never answers), "busy=N" (the gateway reports the
+    /// device busy N times for each command before it answers) or "timeout" (the gateway answers the
+    /// channel's requests with an FDT communication error Timeout without CIP status). Numbers are
+    /// decimal or 0x-hex.
     /// Example: "2 0x26 0x06 0x123456 PT-101 busy=3".
     /// </summary>
     public class HartDevice
@@ -29,6 +31,7 @@ namespace FdtFrame
         public string Tag { get; private set; }
         public bool Silent { get; private set; }
         public int BusyCount { get; private set; }
+        public bool Timeout { get; set; }
 
         public HartDevice(int channel, byte manufacturerId, byte deviceType, uint deviceId, string tag, bool silent, int busyCount)
         {
@@ -122,9 +125,10 @@ namespace FdtFrame
                 {
                     if (fields.Length < 5 || fields.Length > 6)
                     {
-                        throw new FormatException("expected: channel manufacturer-id device-type device-id tag [silent|busy=N]");
+                        throw new FormatException("expected: channel manufacturer-id device-type device-id tag [silent|busy=N|timeout]");
                     }
                     bool silent = false;
+                    bool timeout = false;
                     int busy = 0;
                     if (fields.Length == 6)
                     {
@@ -132,17 +136,21 @@ namespace FdtFrame
                         {
                             silent = true;
                         }
+                        else if (fields[5] == "timeout")
+                        {
+                            timeout = true;
+                        }
                         else if (fields[5].StartsWith("busy=", StringComparison.Ordinal))
                         {
                             busy = (int)ParseNumber(fields[5].Substring(5));
                         }
                         else
                         {
-                            throw new FormatException("unknown misbehaviour '" + fields[5] + "' (silent or busy=N)");
+                            throw new FormatException("unknown misbehaviour '" + fields[5] + "' (silent, busy=N or timeout)");
                         }
                     }
                     devices.Add(new HartDevice((int)ParseNumber(fields[0]), (byte)ParseNumber(fields[1]), (byte)ParseNumber(fields[2]),
-                        ParseNumber(fields[3]), fields[4], silent, busy));
+                        ParseNumber(fields[3]), fields[4], silent, busy) { Timeout = timeout });
                 }
                 catch (Exception e) when (e is FormatException || e is OverflowException)
                 {
@@ -173,6 +181,10 @@ namespace FdtFrame
             if (BusyCount > 0)
             {
                 text.Append(", busy ").Append(BusyCount).Append(" times");
+            }
+            if (Timeout)
+            {
+                text.Append(", timeout");
             }
             return text.ToString();
         }

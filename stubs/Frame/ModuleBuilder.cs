@@ -45,6 +45,7 @@ namespace FdtFrame
         private readonly List<DeviceApplicationModule> _modules = new List<DeviceApplicationModule>();
         private readonly Dictionary<AbstractPort, RequiredServices> _services = new Dictionary<AbstractPort, RequiredServices>();
         private readonly Dictionary<AbstractPort, List<SequenceContext>> _activations = new Dictionary<AbstractPort, List<SequenceContext>>();
+        private readonly Dictionary<DeviceApplicationModule, HashSet<DeviceApplicationModule>> _providers = new Dictionary<DeviceApplicationModule, HashSet<DeviceApplicationModule>>();
 
         /// <param name="redirect">maps a required (module type, port) to the one the frame binds instead</param>
         /// <param name="outside">binds what no DTM module provides (frame services, parent channel, gateway)</param>
@@ -185,6 +186,10 @@ namespace FdtFrame
             {
                 server = Connect(provider, requirement.Service, client);
                 providerName = Name(provider);
+                if (!requirement.Dynamic && provider.Module != requirement.Port.Module)
+                {
+                    ProvidersOf(requirement.Port.Module).Add(provider.Module);
+                }
             }
             else
             {
@@ -259,12 +264,48 @@ namespace FdtFrame
             }
         }
 
+        private HashSet<DeviceApplicationModule> ProvidersOf(DeviceApplicationModule module)
+        {
+            HashSet<DeviceApplicationModule> providers;
+            if (!_providers.TryGetValue(module, out providers))
+            {
+                providers = new HashSet<DeviceApplicationModule>();
+                _providers.Add(module, providers);
+            }
+            return providers;
+        }
+
         /// <summary>
-        /// InitializeServicesRequest of every port with its bound services.
+        /// The modules in start order, each one after the modules whose ports it is bound to (a module
+        /// may use its services, e.g. register with its transaction manager, in InitializeServicesRequest).
+        /// </summary>
+        private List<DeviceApplicationModule> ProvidersFirst()
+        {
+            List<DeviceApplicationModule> order = new List<DeviceApplicationModule>();
+            HashSet<DeviceApplicationModule> visiting = new HashSet<DeviceApplicationModule>();
+            Action<DeviceApplicationModule> visit = null;
+            visit = module =>
+            {
+                if (order.Contains(module) || !visiting.Add(module))
+                {
+                    return;
+                }
+                foreach (DeviceApplicationModule provider in _modules.Where(ProvidersOf(module).Contains))
+                {
+                    visit(provider);
+                }
+                order.Add(module);
+            };
+            _modules.ForEach(visit);
+            return order;
+        }
+
+        /// <summary>
+        /// InitializeServicesRequest of every port with its bound services, providers' modules first.
         /// </summary>
         public void InitializeServices()
         {
-            foreach (AbstractPort port in AllPorts().ToList())
+            foreach (AbstractPort port in ProvidersFirst().SelectMany(m => m.Ports.OrderBy(p => p == m.MainPort ? 0 : 1)).ToList())
             {
                 RequiredServices services;
                 _services.TryGetValue(port, out services);

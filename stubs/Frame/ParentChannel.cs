@@ -181,8 +181,14 @@ namespace FdtFrame
             _dispatcher.Post(() => Client.UnprotectConnectionResponse(requestId, CoDIAException.Success, handle));
         }
 
+        /// <summary>
+        /// Number of RegisterRequests the channel got.
+        /// </summary>
+        public int Registrations { get; private set; }
+
         public void RegisterRequest(int requestId)
         {
+            Registrations++;
             _dispatcher.Post(() => Client.RegisterResponse(requestId, CoDIAException.Success));
         }
 

@@ -65,9 +65,9 @@ namespace FdtFrame
         }
 
         /// <summary>
-        /// The CIP address (node id) the gateway owns.
+        /// The CIP address (node id) the gateway owns (a connect to any other path is refused).
         /// </summary>
-        public string Address { get; private set; }
+        public string Address { get; set; }
 
         public GatewayIdentity Identity { get; private set; }
 
@@ -140,6 +140,11 @@ namespace FdtFrame
                         || !ushort.TryParse(address.GetAttribute("instanceID"), NumberStyles.None, CultureInfo.InvariantCulture, out instanceId))
                     {
                         return CommunicationError("Other", 0x13);
+                    }
+                    HartDevice timingOut;
+                    if (_devices.TryGetValue(instanceId, out timingOut) && timingOut.Timeout)
+                    {
+                        return CommunicationError("Timeout", StatusSuccess);
                     }
                     byte[] reply;
                     byte status = Execute(serviceCode, classId, instanceId, data == null ? new byte[0] : FromHex(data.GetAttribute("byteArray")), out reply);
