@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 
 using CoDIA.Services.Application.Communication.CommunicationManagementService;
+using CoDIA.Services.Application.Communication.ScanningService;
 using CoDIA.Services.Application.Communication.TransactionManagementService;
 using CoDIA.Services.Extension.Fdt.Application.Communication.FdtCommunicationTranslationService;
 using CoDIA.Services.Extension.Fdt.Implementation.Data.Extention.Application.Communication;
 using CoDIA.Extension.Services.Implementation.Application.Communication.CommunicationManagementService.CIP;
+using CoDIA.Extension.Services.Implementation.Application.Communication.ScanningService.CIP;
 using CoDIA.Extension.Services.Implementation.Application.Communication.TransactionManagementService.CIP;
 using ZenbeFen.Components.CIPBasedAdapter.XMLObjects;
 
@@ -78,7 +81,10 @@ namespace ZenbeFen.Components.CIPBasedAdapter
             FDT fdt = Parse(data.XmlDocument);
             if (fdt.ConnectResponse == null)
             {
-                throw new InvalidOperationException("The document holds no ConnectResponse.");
+                // e.g. a refused path: the answer is a communication error
+                throw new InvalidOperationException(fdt.CommunicationError != null
+                    ? "The connect request was answered with " + fdt.CommunicationError + "."
+                    : "The document holds no ConnectResponse.");
             }
 
             CIPOpenResponseParameters responseParameters = new CIPOpenResponseParameters(fdt.ConnectResponse.CIPDevice);
@@ -204,6 +210,91 @@ namespace ZenbeFen.Components.CIPBasedAdapter
             }
 
             return new AbortResponseData(fdt.Abort.communicationReference, new AbortRequestParameters());
+        }
+
+        #endregion
+
+        #region Build answers for child DTMs
+
+        /// <summary>
+        /// ConnectResponse document of a new connection: its communication reference and the
+        /// identity of the connected device.
+        /// </summary>
+        public static FdtOpenResponseParameters BuildOpenConnectionResponse(string communicationReference, CIPOpenResponseParameters responseParameters)
+        {
+            ConnectResponse connectResponse = new ConnectResponse();
+            connectResponse.communicationReference = communicationReference;
+            connectResponse.CIPDevice = (responseParameters == null ? null : responseParameters.CIPDevice);
+
+            string xml = XMLParser.Serialize(FDT.CreateConnectResponse(connectResponse));
+            return new FdtOpenResponseParameters(xml);
+        }
+
+        /// <summary>
+        /// Transaction response document of one CIP transaction on the given connection; a response
+        /// that carries a communication error becomes the fdt:CommunicationError document.
+        /// </summary>
+        public static FdtTransactionResponseParameters BuildTransactionResponse(string communicationReference, TransactionResponseBase transactionResponse)
+        {
+            FdtTransactionResponse errorResponse = transactionResponse as FdtTransactionResponse;
+            if (errorResponse != null)
+            {
+                return new FdtTransactionResponseParameters(BuildCommunicationError(errorResponse.CommError));
+            }
+
+            CIPTransactionResponseBase cipResponse = (CIPTransactionResponseBase)transactionResponse;
+            cipResponse.communicationReference = communicationReference;
+            string xml = XMLParser.Serialize(FDT.CreateTransactionResponse(cipResponse));
+            return new FdtTransactionResponseParameters(xml);
+        }
+
+        /// <summary>
+        /// DisconnectResponse document of the given connection.
+        /// </summary>
+        public static FdtCloseResponseParameters BuildCloseConnectionResponse(string communicationReference)
+        {
+            DisconnectResponse disconnectResponse = new DisconnectResponse();
+            disconnectResponse.communicationReference = communicationReference;
+
+            string xml = XMLParser.Serialize(FDT.CreateDisconnectResponse(disconnectResponse));
+            return new FdtCloseResponseParameters(xml);
+        }
+
+        /// <summary>
+        /// fdt:CommunicationError document.
+        /// </summary>
+        public static string BuildCommunicationError(CommunicationError communicationError)
+        {
+            return XMLParser.Serialize(FDT.CreateCommunicationError(communicationError));
+        }
+
+        /// <summary>
+        /// ScanIdentifications document (scan identification schema) with one entry per CIP device
+        /// found; without found devices (a failed scan) the result state is "error".
+        /// </summary>
+        public static FdtFoundDevicesInformation BuildScanIdentifications(string protocolId, FoundDevicesInformation foundDevices)
+        {
+            ScanIdentifications scanIdentifications;
+            if (foundDevices == null)
+            {
+                scanIdentifications = new ScanIdentifications(protocolId);
+            }
+            else
+            {
+                List<ScanIdentification> entries = new List<ScanIdentification>();
+                foreach (FoundDeviceInformation foundDevice in foundDevices)
+                {
+                    CIPFoundDeviceInformation cipDevice = foundDevice as CIPFoundDeviceInformation;
+                    if (cipDevice != null)
+                    {
+                        entries.Add(new ScanIdentification(cipDevice.CIPDevice));
+                    }
+                }
+                scanIdentifications = new ScanIdentifications(protocolId, entries.ToArray());
+            }
+
+            string xml = XMLParser.Serialize(FDT.CreateScanIdentifications(scanIdentifications), "x-schema:FDTCIPScanIdentSchema.xml");
+            return new FdtFoundDevicesInformation(xml);
         }
 
         #endregion

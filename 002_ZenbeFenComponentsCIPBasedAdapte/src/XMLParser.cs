@@ -79,7 +79,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
 			// Empty is returned when the element tag or its xmlns attribute is not found.
 			string ns = String.Empty;
 			// get the startTag of the element
-			Regex regEx = new Regex("<"+element+"\\s+(.*?)>");
+			Regex regEx = new Regex("<"+element+"\\s+(.*?)>", RegexOptions.Singleline);
 			Match match = regEx.Match(xmlDoc);
 			if (match.Success)
 			{

@@ -1,10 +1,12 @@
 // Stand-in for the CoDIA framework: CoDIA.Services.Extension.Fdt.Implementation.Data.Extention.Application.Communication (members the parts call).
 // The FDT request parameters carry the FDT communication XML document that goes to the FDT
 // (parent) channel; FdtTransactionResponse carries an FDT level communication error in place of a
-// protocol reply.
+// protocol reply. The FDT response parameters carry the FDT communication XML document that goes back
+// to an FDT (child) client.
 using System;
 using System.Xml.Serialization;
 using CoDIA.Services.Application.Communication.CommunicationManagementService;
+using CoDIA.Services.Application.Communication.ScanningService;
 using CoDIA.Services.Application.Communication.TransactionManagementService;
 using CoDIA.Services.Application.Communication.TransactionManagementService.Enumerations;
 
@@ -136,6 +138,84 @@ namespace CoDIA.Services.Extension.Fdt.Implementation.Data.Extention.Application
         private readonly string _xmlDocument;
 
         public FdtTransactionRequestParameters(string xmlDocument)
+        {
+            _xmlDocument = xmlDocument;
+        }
+
+        public string XmlDocument
+        {
+            get { return _xmlDocument; }
+        }
+    }
+
+    /// <summary>
+    /// Open response in FDT form: the ConnectResponse document (or the fdt:CommunicationError document
+    /// of a failed open).
+    /// </summary>
+    [Serializable]
+    public class FdtOpenResponseParameters : OpenResponseParameters
+    {
+        private readonly string _xmlDocument;
+
+        public FdtOpenResponseParameters(string xmlDocument)
+        {
+            _xmlDocument = xmlDocument;
+        }
+
+        public string XmlDocument
+        {
+            get { return _xmlDocument; }
+        }
+    }
+
+    /// <summary>
+    /// Close response in FDT form: the DisconnectResponse document (or an fdt:CommunicationError document).
+    /// </summary>
+    [Serializable]
+    public class FdtCloseResponseParameters : CloseResponseParameters
+    {
+        private readonly string _xmlDocument;
+
+        public FdtCloseResponseParameters(string xmlDocument)
+        {
+            _xmlDocument = xmlDocument;
+        }
+
+        public string XmlDocument
+        {
+            get { return _xmlDocument; }
+        }
+    }
+
+    /// <summary>
+    /// One transaction response in FDT form: the transaction response document (or an
+    /// fdt:CommunicationError document).
+    /// </summary>
+    [Serializable]
+    public class FdtTransactionResponseParameters : TransactionResponseBase
+    {
+        private readonly string _xmlDocument;
+
+        public FdtTransactionResponseParameters(string xmlDocument)
+        {
+            _xmlDocument = xmlDocument;
+        }
+
+        public string XmlDocument
+        {
+            get { return _xmlDocument; }
+        }
+    }
+
+    /// <summary>
+    /// Scan result in FDT form: the ScanIdentifications document.
+    /// </summary>
+    [Serializable]
+    public class FdtFoundDevicesInformation : FoundDevicesInformation
+    {
+        private readonly string _xmlDocument;
+
+        public FdtFoundDevicesInformation(string xmlDocument)
         {
             _xmlDocument = xmlDocument;
         }

@@ -13,10 +13,20 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
     /// Scanning half of the FDT2CIPBasedAdapter: scan requests of the scanning client go to the
     /// scanning server with the request identifier of their own sequence; the answers come back
     /// through ScanningClientForServer and are handed to the scanning client under its request
-    /// identifier. Scanning handles and found devices are passed on unchanged.
+    /// identifier. Scanning handles are passed on unchanged; the found CIP devices go to the client as
+    /// the ScanIdentifications document for the child DTM (FdtFoundDevicesInformation).
     /// </summary>
     public class FDT2CIPScanningAdapter : IScanningServer
     {
+        #region Constants
+
+        /// <summary>
+        /// Bus category of the scan result: the CIP bus category.
+        /// </summary>
+        const string CIP_BUS_CATEGORY = "6CD80F51-019D-4E60-AEAC-B10144943B4B";
+
+        #endregion Constants
+
         #region Private Data Fields
 
         /// <summary>
@@ -70,9 +80,13 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
             _scanningClientForServer.ScanFinished -= new ScanFinishedNotificationHandler(ScanFinishedNotificationFunction);
         }
 
+        /// <summary>
+        /// A failed scan gives the ScanIdentifications document in the "error" state.
+        /// </summary>
         private void ScanFinishedNotificationFunction(CoDIAException result, ScanningHandle handle, FoundDevicesInformation devices)
         {
-            _scanningClient.ScanFinishedNotification(result, handle, devices);
+            bool successful = (result == null || result.IsSuccess());
+            _scanningClient.ScanFinishedNotification(result, handle, CIPXMLTransformer.BuildScanIdentifications(CIP_BUS_CATEGORY, successful ? devices : null));
         }
 
         #endregion Notifications

@@ -1,13 +1,19 @@
 using System;
+using System.Collections;
 
+using CoDIA.Extension.Services.Implementation.Application.Communication.CommunicationManagementService.CIP;
+using CoDIA.Extension.Services.Implementation.Application.Communication.TransactionManagementService.CIP;
 using CoDIA.Infrastructure.AsynchronousExecution;
 using CoDIA.Infrastructure.AsynchronousExecution.Implementation;
 using CoDIA.Infrastructure.DesignByContract;
+using CoDIA.Infrastructure.Exceptions;
 using CoDIA.Infrastructure.Logging;
 using CoDIA.Services.Application.Communication;
 using CoDIA.Services.Application.Communication.CommunicationManagementService;
 using CoDIA.Services.Application.Communication.ScanningService;
 using CoDIA.Services.Application.Communication.TransactionManagementService;
+using CoDIA.Services.Application.Communication.TransactionManagementService.Enumerations;
+using CoDIA.Services.Extension.Fdt.Implementation.Data.Extention.Application.Communication;
 using CoDIA.Services.Implementation;
 using CoDIA.Services.Implementation.Clients.Application.Communication.CommunicationManagementService;
 using CoDIA.Services.Implementation.Clients.Application.Communication.ScanningService;
@@ -17,11 +23,16 @@ using ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication.Sca
 namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication.TransactionManagementService
 {
     /// <summary>
-    /// Transaction and scanning server of the FDT2CIPPort. Connections and transactions of its client
-    /// go to the CIP server (Server), scans go to the scanning server (ScanningServer). Each request is
-    /// sent with the request identifier of its own sequence; the answer comes back through
-    /// ClientForServer (ScanningClientForServer for scans) and is handed to the client under the
-    /// client's request identifier. Handles and parameters are passed on unchanged.
+    /// Transaction and scanning server of the FDT2CIPPort, for child DTMs that talk FDT CIP
+    /// communication XML. Their requests, translated into CIP objects, go to the CIP server (Server);
+    /// scans go to the scanning server (ScanningServer). Each request is sent with the request
+    /// identifier of its own sequence; the answer comes back through ClientForServer
+    /// (ScanningClientForServer for scans) and is handed to the client under the client's request
+    /// identifier, as the FDT document for the child (Fdt*ResponseParameters).
+    /// A successful open gets a new communication reference, which ConnectionHandleDictionary maps to
+    /// the CIP server's connection handle until the connection is closed or aborted. Transactions name
+    /// their connection by that reference, close and abort by the handle; a connection that is not
+    /// open is answered with a communication error without asking the CIP server.
     /// </summary>
     public class FDT2CIPBasedAdapter :
         ServiceBase,
@@ -36,6 +47,11 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         ITransactionManagementServer _server;
         TransactionManagementClient _clientForServer = new TransactionManagementClient();
         ITransactionManagementClient _client;
+
+        /// <summary>
+        /// Communication reference of each open connection to the CIP server's connection handle.
+        /// </summary>
+        ConnectionHandleDictionary _connections = new ConnectionHandleDictionary();
 
         /// <summary>
         /// The scanning half: forwards scans to the scanning server and its answers to the
@@ -167,13 +183,18 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
             _clientForServer.CommunicationDisabled += new CommunicationStateNotificationHandler(CommunicationDisabledNotificationFunction);
         }
 
+        /// <summary>
+        /// A connection the CIP server closes or aborts is no longer open.
+        /// </summary>
         private void ConnectionClosingNotificationFunction(ConnectionHandle handle)
         {
+            RemoveConnection(handle);
             _client.ConnectionClosingNotification(handle);
         }
 
         private void ConnectionAbortedNotificationFunction(ConnectionHandle handle, AbortResponseParameters parameters)
         {
+            RemoveConnection(handle);
             _client.ConnectionAbortedNotification(handle, parameters);
         }
 
@@ -209,7 +230,16 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
                 delegate(AsyncResult result)
                 {
                     CommunicationManagementClientData.OpenConnectionResponse response = (CommunicationManagementClientData.OpenConnectionResponse)result;
-                    _client.OpenConnectionResponse(requestId, response.ResponseCode, response.Handle, response.ResponseData);
+                    if (!response.IsSuccessful())
+                    {
+                        _client.OpenConnectionResponse(requestId, response.ResponseCode, response.Handle, new FdtOpenResponseParameters(CIPXMLTransformer.BuildCommunicationError(ConnectionFailure())));
+                        return;
+                    }
+                    // the new connection's reference, in the spelling the child quotes it back
+                    string communicationReference = Guid.NewGuid().ToString().ToUpper();
+                    _connections.Add(communicationReference, response.Handle);
+                    _client.OpenConnectionResponse(requestId, response.ResponseCode, response.Handle,
+                        CIPXMLTransformer.BuildOpenConnectionResponse(communicationReference, response.ResponseData as CIPOpenResponseParameters));
                 });
             LogTrace.Communication.TerminateNormally(this, "OpenConnectionRequest");
         }
@@ -217,12 +247,24 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         public void CloseConnectionRequest(int requestId, ConnectionHandle handle, CloseRequestParameters parameters)
         {
             LogTrace.Communication.Enter(this, "CloseConnectionRequest", requestId, handle, parameters);
+            string communicationReference = FindCommunicationReference(handle);
+            if (communicationReference == null)
+            {
+                Log.Error(this, String.Format("CloseConnectionRequest: connection '{0}' is not open.", handle));
+                _client.CloseConnectionResponse(requestId, new InvalidConnectionHandleException(), new FdtCloseResponseParameters(CIPXMLTransformer.BuildCommunicationError(ConnectionFailure())));
+                LogTrace.Communication.TerminateAbnormal(this, "CloseConnectionRequest");
+                return;
+            }
             Sequence_ForwardRequest(null,
                 delegate(int serverRequestId) { _server.CloseConnectionRequest(serverRequestId, handle, parameters); },
                 delegate(AsyncResult result)
                 {
-                    CommunicationManagementClientData.CloseConnectionResponse response = (CommunicationManagementClientData.CloseConnectionResponse)result;
-                    _client.CloseConnectionResponse(requestId, response.ResponseCode, response.ResponseData);
+                    // closed or not, the child cannot use the connection any more
+                    _connections.Remove(communicationReference);
+                    FdtCloseResponseParameters responseParameters = (result.IsSuccessful()
+                        ? CIPXMLTransformer.BuildCloseConnectionResponse(communicationReference)
+                        : new FdtCloseResponseParameters(CIPXMLTransformer.BuildCommunicationError(ConnectionFailure())));
+                    _client.CloseConnectionResponse(requestId, result.ResponseCode, responseParameters);
                 });
             LogTrace.Communication.TerminateNormally(this, "CloseConnectionRequest");
         }
@@ -230,10 +272,19 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         public void AbortConnectionRequest(int requestId, ConnectionHandle handle, AbortRequestParameters parameters)
         {
             LogTrace.Communication.Enter(this, "AbortConnectionRequest", requestId, handle, parameters);
+            string communicationReference = FindCommunicationReference(handle);
+            if (communicationReference == null)
+            {
+                Log.Error(this, String.Format("AbortConnectionRequest: connection '{0}' is not open.", handle));
+                _client.AbortConnectionResponse(requestId, new InvalidConnectionHandleException(), new AbortResponseParameters());
+                LogTrace.Communication.TerminateAbnormal(this, "AbortConnectionRequest");
+                return;
+            }
             Sequence_ForwardRequest(null,
                 delegate(int serverRequestId) { _server.AbortConnectionRequest(serverRequestId, handle, parameters); },
                 delegate(AsyncResult result)
                 {
+                    _connections.Remove(communicationReference);
                     CommunicationManagementClientData.AbortConnectionResponse response = (CommunicationManagementClientData.AbortConnectionResponse)result;
                     _client.AbortConnectionResponse(requestId, response.ResponseCode, response.ResponseData);
                 });
@@ -291,12 +342,33 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         public void ExecuteTransactionsRequest(int requestId, ConnectionHandle handle, string lockReference, TransactionRequestBase[] transactions)
         {
             LogTrace.Communication.Enter(this, "ExecuteTransactionsRequest", requestId, handle, lockReference, transactions);
+            // all transactions of one request run on the connection the first one names
+            CIPTransactionRequestBase firstTransaction = (transactions.Length == 0 ? null : transactions[0] as CIPTransactionRequestBase);
+            string communicationReference = (firstTransaction == null ? null : firstTransaction.communicationReference);
+            if (communicationReference == null || !_connections.Contains(communicationReference))
+            {
+                Log.Error(this, String.Format("ExecuteTransactionsRequest: connection '{0}' is not open.", communicationReference));
+                _client.ExecuteTransactionsResponse(requestId, new InvalidConnectionHandleException(), handle, ConnectionFailureResponses(transactions.Length));
+                LogTrace.Communication.TerminateAbnormal(this, "ExecuteTransactionsRequest");
+                return;
+            }
+            ConnectionHandle serverHandle = _connections[communicationReference];
             Sequence_ForwardRequest(null,
-                delegate(int serverRequestId) { _server.ExecuteTransactionsRequest(serverRequestId, handle, lockReference, transactions); },
+                delegate(int serverRequestId) { _server.ExecuteTransactionsRequest(serverRequestId, serverHandle, lockReference, transactions); },
                 delegate(AsyncResult result)
                 {
                     TransactionManagementClientData.ExecuteTransactionsResponse response = (TransactionManagementClientData.ExecuteTransactionsResponse)result;
-                    _client.ExecuteTransactionsResponse(requestId, response.ResponseCode, response.Handle, response.TransactionResponses);
+                    if (!response.IsSuccessful() || response.TransactionResponses == null)
+                    {
+                        _client.ExecuteTransactionsResponse(requestId, response.ResponseCode, serverHandle, ConnectionFailureResponses(transactions.Length));
+                        return;
+                    }
+                    TransactionResponseBase[] fdtResponses = new TransactionResponseBase[response.TransactionResponses.Length];
+                    for (int i = 0; i < fdtResponses.Length; i++)
+                    {
+                        fdtResponses[i] = CIPXMLTransformer.BuildTransactionResponse(communicationReference, response.TransactionResponses[i]);
+                    }
+                    _client.ExecuteTransactionsResponse(requestId, response.ResponseCode, serverHandle, fdtResponses);
                 });
             LogTrace.Communication.TerminateNormally(this, "ExecuteTransactionsRequest");
         }
@@ -347,6 +419,58 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         }
 
         #endregion IScanningServer Members
+
+        #region Connections
+
+        /// <summary>
+        /// The communication reference of the open connection with the given CIP server handle; null
+        /// if none is open.
+        /// </summary>
+        private string FindCommunicationReference(ConnectionHandle handle)
+        {
+            if (handle == null)
+            {
+                return null;
+            }
+            foreach (DictionaryEntry entry in _connections)
+            {
+                if (handle == (ConnectionHandle)entry.Value)
+                {
+                    return (string)entry.Key;
+                }
+            }
+            return null;
+        }
+
+        private void RemoveConnection(ConnectionHandle handle)
+        {
+            string communicationReference = FindCommunicationReference(handle);
+            if (communicationReference != null)
+            {
+                _connections.Remove(communicationReference);
+            }
+        }
+
+        /// <summary>
+        /// The error the child gets for a connection that is not open or a request the CIP server
+        /// refused: CIP general status 0x01, connection failure.
+        /// </summary>
+        private static CommunicationError ConnectionFailure()
+        {
+            return new CommunicationError(eCommunicationError.Other, new byte[] { 0x01 });
+        }
+
+        private static TransactionResponseBase[] ConnectionFailureResponses(int count)
+        {
+            TransactionResponseBase[] responses = new TransactionResponseBase[count];
+            for (int i = 0; i < count; i++)
+            {
+                responses[i] = new FdtTransactionResponseParameters(CIPXMLTransformer.BuildCommunicationError(ConnectionFailure()));
+            }
+            return responses;
+        }
+
+        #endregion Connections
 
         #region Sequence Support
 
