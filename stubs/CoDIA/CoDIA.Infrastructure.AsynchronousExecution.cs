@@ -514,7 +514,8 @@ namespace CoDIA.Infrastructure.AsynchronousExecution
                 context.RaiseFinished();
                 if (context.Parent != null && !context.Parent.IsDisposed())
                 {
-                    ContinueSequence(context.Parent.RequestIdentifier, new AsyncResult(context.Parent.RequestIdentifier, result.ResponseCode, result.ResponseParameters));
+                    // A typed response (e.g. a client's GetChildDtmsResponse) reaches the parent as it is.
+                    ContinueSequence(context.Parent.RequestIdentifier, result.GetType() != typeof(AsyncResult) ? result : new AsyncResult(context.Parent.RequestIdentifier, result.ResponseCode, result.ResponseParameters));
                 }
             }
         }
