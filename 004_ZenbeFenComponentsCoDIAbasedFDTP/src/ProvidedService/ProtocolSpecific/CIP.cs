@@ -69,10 +69,10 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 			XmlFragment cipNode = new XmlFragment("cippar:CIPNode");
 
 			// The child sequence finishes on its first step, so WaitForResponse(0) after the yield
-			// normally succeeds; if it does not, the parent stops after the yield.
+			// normally finds its response already there (false); if not, the parent stops after the yield.
 			Sequence_InitializeBusInformation(context.NewChild());
 			context.Yield();
-			if (context.WaitForResponse(0))
+			if (!context.WaitForResponse(0))
 			{
 				// The CIP node children are added in the order the bus description expects:
 				// identity, node ID, possible connections, current connections, assemblies.
@@ -160,6 +160,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 			{
 				Log.Error (this, "Cannot get the /BusInformation/UserDefinedBus from " + xmlStr);
 			}
+			context.SetSequenceResult(CoDIAException.Success);
 
 			#endregion method implementation
 		}
