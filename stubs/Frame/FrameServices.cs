@@ -124,10 +124,15 @@ namespace FdtFrame
 
         public int DelayRequestCount { get; private set; }
 
+        /// <summary>
+        /// Answers every delay at once (tests of timeouts).
+        /// </summary>
+        public bool AnswerAtOnce { get; set; }
+
         public void DelayRequest(int requestId, string moduleName, TimeSpan delay)
         {
             DelayRequestCount++;
-            _dispatcher.PostDelayed(delay, () => CoRoutine.ContinueSequence(requestId, CoDIAException.Success));
+            _dispatcher.PostDelayed(AnswerAtOnce ? TimeSpan.Zero : delay, () => CoRoutine.ContinueSequence(requestId, CoDIAException.Success));
         }
     }
 

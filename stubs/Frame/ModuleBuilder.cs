@@ -45,6 +45,7 @@ namespace FdtFrame
         private readonly List<DeviceApplicationModule> _modules = new List<DeviceApplicationModule>();
         private readonly Dictionary<AbstractPort, RequiredServices> _services = new Dictionary<AbstractPort, RequiredServices>();
         private readonly Dictionary<AbstractPort, List<SequenceContext>> _activations = new Dictionary<AbstractPort, List<SequenceContext>>();
+        private readonly HashSet<AbstractPort> _failedStarts = new HashSet<AbstractPort>();
 
         /// <param name="redirect">maps a required (module type, port) to the one the frame binds instead</param>
         /// <param name="outside">binds what no DTM module provides (frame services, parent channel, gateway)</param>
@@ -233,13 +234,16 @@ namespace FdtFrame
         }
 
         /// <summary>
-        /// Initialize() of every port.
+        /// Initialize() of every port; a port whose Initialize fails goes no further in its start.
         /// </summary>
         public void Initialize()
         {
             foreach (AbstractPort port in AllPorts().ToList())
             {
-                Step(port, "Initialize", port.HostInitialize);
+                if (!Step(port, "Initialize", port.HostInitialize))
+                {
+                    _failedStarts.Add(port);
+                }
             }
         }
 
@@ -264,7 +268,7 @@ namespace FdtFrame
         /// </summary>
         public void InitializeServices()
         {
-            foreach (AbstractPort port in AllPorts().ToList())
+            foreach (AbstractPort port in AllPorts().Where(p => !_failedStarts.Contains(p)).ToList())
             {
                 RequiredServices services;
                 _services.TryGetValue(port, out services);
