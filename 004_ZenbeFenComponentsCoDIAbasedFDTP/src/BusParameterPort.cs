@@ -11,8 +11,6 @@ using CoDIA.Services.Application.DataAccess.DataAccessService;
 using CoDIA.Services.Extension.Fdt.Application.DataAccess.FdtChannelParameterService;
 using CoDIA.Services.Extension.Fdt.Topology;
 
-using ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.ProtocolSpecific;
-
 namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
 {
     /// <summary>
@@ -60,16 +58,11 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
         #region FDT parameter requests
 
         /// <summary>
-        /// One request of the protocol plugin, run on the context of the port's sequence.
-        /// </summary>
-        private delegate void ProtocolSequence(SequenceContext context, IProtocolSpecifics protocolSpecific, FDTParameterAdapter main);
-
-        /// <summary>
         /// Bus information: finishes with (code, BusInformation XML).
         /// </summary>
         public void Sequence_GetBusInformationXMLDocument(SequenceContext context)
         {
-            Sequence_ProtocolSpecific(context, delegate(SequenceContext c, IProtocolSpecifics p, FDTParameterAdapter m) { p.Sequence_GetBusInformationXMLDocument(c, m); });
+            Sequence_ProtocolSpecific(context, delegate(SequenceContext c) { this._Main._ProtocolSpecific.Sequence_GetBusInformationXMLDocument(c, this._Main); });
         }
 
         /// <summary>
@@ -77,7 +70,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
         /// </summary>
         public void Sequence_SetBusInformationXMLDocument(SequenceContext context, string xmlDoc)
         {
-            Sequence_ProtocolSpecific(context, delegate(SequenceContext c, IProtocolSpecifics p, FDTParameterAdapter m) { p.Sequence_SetBusInformationXMLDocument(c, m, xmlDoc); });
+            Sequence_ProtocolSpecific(context, delegate(SequenceContext c) { this._Main._ProtocolSpecific.Sequence_SetBusInformationXMLDocument(c, this._Main, xmlDoc); });
         }
 
         /// <summary>
@@ -85,7 +78,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
         /// </summary>
         public void Sequence_GetProcessChannelIdentifiers(SequenceContext context)
         {
-            Sequence_ProtocolSpecific(context, delegate(SequenceContext c, IProtocolSpecifics p, FDTParameterAdapter m) { p.Sequence_GetProcessChannelIdentifiers(c, m); });
+            Sequence_ProtocolSpecific(context, delegate(SequenceContext c) { this._Main._ProtocolSpecific.Sequence_GetProcessChannelIdentifiers(c, this._Main); });
         }
 
         /// <summary>
@@ -93,7 +86,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
         /// </summary>
         public void Sequence_GetChannelParameterRequest(SequenceContext context, DtmChannel dtmChannel, GetRequestParameter parameter)
         {
-            Sequence_ProtocolSpecific(context, delegate(SequenceContext c, IProtocolSpecifics p, FDTParameterAdapter m) { p.Sequence_GetChannelParameterRequest(c, m, dtmChannel, parameter); });
+            Sequence_ProtocolSpecific(context, delegate(SequenceContext c) { this._Main._ProtocolSpecific.Sequence_GetChannelParameterRequest(c, this._Main, dtmChannel, parameter); });
         }
 
         /// <summary>
@@ -101,21 +94,28 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
         /// </summary>
         public void Sequence_SetChannelParameterRequest(SequenceContext context, DtmChannel dtmChannel, SetRequestParameter parameter)
         {
-            Sequence_ProtocolSpecific(context, delegate(SequenceContext c, IProtocolSpecifics p, FDTParameterAdapter m) { p.Sequence_SetChannelParameterRequest(c, m, dtmChannel, parameter); });
+            Sequence_ProtocolSpecific(context, delegate(SequenceContext c) { this._Main._ProtocolSpecific.Sequence_SetChannelParameterRequest(c, this._Main, dtmChannel, parameter); });
         }
 
-        private void Sequence_ProtocolSpecific(SequenceContext context, ProtocolSequence sequence)
+        /// <summary>
+        /// Runs one request of the protocol plugin on the context of this port's sequence.
+        /// </summary>
+        private void Sequence_ProtocolSpecific(SequenceContext context, SequenceFunction request)
         {
-            SequenceFunction __function = new SequenceFunction(Sequence_ProtocolSpecific_Impl);
+            ExecuteSequence(context, new SequenceFunction(Sequence_ProtocolSpecific_Impl), new object[] { request });
+        }
+
+        private static void ExecuteSequence(SequenceContext context, SequenceFunction function, object[] parameters)
+        {
             if (context == null)
                 context = new SequenceContext();
 
             if (context.IsDisposed() == true)
                 throw new System.ObjectDisposedException("SequenceContext", "Sequence execution is already finished and SequenceContext object is disposed. Re-create the SequenceContext object or set it to null to start sequence again.");
 
-            context.ContextInformation.SequenceFunction = __function;
+            context.ContextInformation.SequenceFunction = function;
 
-            CoRoutine.ExecuteSequence(context, new object[] { sequence });
+            CoRoutine.ExecuteSequence(context, parameters);
         }
 
         [SynchronousExecutionAllowed]
@@ -129,7 +129,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
             // The plugin sets the result on this context and runs to its end in one step (the
             // bus information's own child step finishes at once); the bus information requests
             // do not set the state themselves, so it is set here for all.
-            ((ProtocolSequence)context.SequenceParameters[0])(context, this._Main._ProtocolSpecific, this._Main);
+            ((SequenceFunction)context.SequenceParameters[0])(context);
 
             context.ExecutionState = SequenceContext.SequenceExecutionState.FINISHED;
         }
@@ -141,16 +141,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
         /// </summary>
         public void Sequence_GetDocumentation(SequenceContext context, string[] paths)
         {
-            SequenceFunction __function = new SequenceFunction(Sequence_GetDocumentation_Impl);
-            if (context == null)
-                context = new SequenceContext();
-
-            if (context.IsDisposed() == true)
-                throw new System.ObjectDisposedException("SequenceContext", "Sequence execution is already finished and SequenceContext object is disposed. Re-create the SequenceContext object or set it to null to start sequence again.");
-
-            context.ContextInformation.SequenceFunction = __function;
-
-            CoRoutine.ExecuteSequence(context, new object[] { paths });
+            ExecuteSequence(context, new SequenceFunction(Sequence_GetDocumentation_Impl), new object[] { paths });
         }
 
         [SynchronousExecutionAllowed]
