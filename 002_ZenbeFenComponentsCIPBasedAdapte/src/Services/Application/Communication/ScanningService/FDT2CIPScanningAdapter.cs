@@ -6,6 +6,7 @@ using CoDIA.Infrastructure.Exceptions;
 using CoDIA.Infrastructure.Logging;
 using CoDIA.Services.Application.Communication.ScanningService;
 using CoDIA.Services.Implementation.Clients.Application.Communication.ScanningService;
+using ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication.TransactionManagementService;
 
 namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication.ScanningService
 {
@@ -96,7 +97,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         public void StartScanRequest(int requestId)
         {
             LogTrace.Communication.Enter(this, "StartScanRequest", requestId);
-            Sequence_ForwardScanRequest(null,
+            FDT2CIPBasedAdapter.Sequence_ForwardRequest(null,
                 delegate(int serverRequestId) { _scanningServer.StartScanRequest(serverRequestId); },
                 delegate(AsyncResult result)
                 {
@@ -109,7 +110,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         public void StartScanRequest(int requestId, ScanParameters parameters)
         {
             LogTrace.Communication.Enter(this, "StartScanRequest", requestId, parameters);
-            Sequence_ForwardScanRequest(null,
+            FDT2CIPBasedAdapter.Sequence_ForwardRequest(null,
                 delegate(int serverRequestId) { _scanningServer.StartScanRequest(serverRequestId, parameters); },
                 delegate(AsyncResult result)
                 {
@@ -122,7 +123,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         public void CancelRequest(int requestId, ScanningHandle handle)
         {
             LogTrace.Communication.Enter(this, "CancelRequest", requestId, handle);
-            Sequence_ForwardScanRequest(null,
+            FDT2CIPBasedAdapter.Sequence_ForwardRequest(null,
                 delegate(int serverRequestId) { _scanningServer.CancelRequest(serverRequestId, handle); },
                 delegate(AsyncResult result)
                 {
@@ -133,68 +134,5 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         }
 
         #endregion IScanningServer Members
-
-        #region Sequence Support
-
-        /// <summary>
-        /// A sequenced forward of one scan request.
-        /// </summary>
-        /// <remarks>
-        /// This sequence sends an RPC: 'request' (to the scanning server, with the context's request identifier).
-        /// This sequence waits for an RPC: the answer through ScanningClientForServer.
-        /// This sequence sends an RPC: 'response' (to the scanning client, with the client's request identifier).
-        /// </remarks>
-        void Sequence_ForwardScanRequest_Impl(SequenceContext context, Action<int> request, Action<AsyncResult> response)
-        {
-            if ((context.ExecutionPosition < 0))
-            {
-                throw new ExecutionNotStartedException();
-            }
-            context.ExecutionState = SequenceContext.SequenceExecutionState.Executing;
-            if ((context.ExecutionPosition != 1))
-            {
-                if ((context.ExecutionPosition > 1))
-                {
-                    throw new ExecutionFinishedException();
-                }
-                request(context.RequestIdentifier);
-                context.Yield();
-                // True: the answer is still to come, the sequence is resumed at position 1.
-                if (context.WaitForResponse(1))
-                {
-                    return;
-                }
-                context.BreakAfterYield = true;
-            }
-            response(context.ExecutionResult.Result);
-            context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
-        }
-
-        [SequenceImplementationFoundAttribute()]
-        private void Sequence_ForwardScanRequest_Proxy(SequenceContext context)
-        {
-            object[] _parameters = context.SequenceParameters;
-            Sequence_ForwardScanRequest_Impl(context, ((Action<int>)(_parameters[0])), ((Action<AsyncResult>)(_parameters[1])));
-        }
-
-        void Sequence_ForwardScanRequest(SequenceContext context, Action<int> request, Action<AsyncResult> response)
-        {
-            SequenceFunction _sequenceFunction = new SequenceFunction(Sequence_ForwardScanRequest_Proxy);
-            if ((context == null))
-            {
-                context = new SequenceContext();
-            }
-            if (context.IsDisposed())
-            {
-                throw new ObjectDisposedException("SequenceContext", "Sequence execution is already finished and SequenceContext object is disposed. Re-create the SequenceContext object or set it to null to start sequence again.");
-            }
-            context.ContextInformation.SequenceFunction = _sequenceFunction;
-            object[] _parameters = new object[2];
-            _parameters[0] = request;
-            _parameters[1] = response;
-            CoRoutine.ExecuteSequence(context, _parameters);
-        }
-
-        #endregion Sequence Support
     }
 }

@@ -475,14 +475,14 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         #region Sequence Support
 
         /// <summary>
-        /// A sequenced forward of one request.
+        /// A sequenced forward of one request (also used by FDT2CIPScanningAdapter).
         /// </summary>
         /// <remarks>
         /// This sequence sends an RPC: 'request' (to the CIP server, with the context's request identifier).
         /// This sequence waits for an RPC: the answer through ClientForServer.
         /// This sequence sends an RPC: 'response' (to the client, with the client's request identifier).
         /// </remarks>
-        void Sequence_ForwardRequest_Impl(SequenceContext context, Action<int> request, Action<AsyncResult> response)
+        static void Sequence_ForwardRequest_Impl(SequenceContext context, Action<int> request, Action<AsyncResult> response)
         {
             if ((context.ExecutionPosition < 0))
             {
@@ -509,13 +509,13 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         }
 
         [SequenceImplementationFoundAttribute()]
-        private void Sequence_ForwardRequest_Proxy(SequenceContext context)
+        private static void Sequence_ForwardRequest_Proxy(SequenceContext context)
         {
             object[] _parameters = context.SequenceParameters;
             Sequence_ForwardRequest_Impl(context, ((Action<int>)(_parameters[0])), ((Action<AsyncResult>)(_parameters[1])));
         }
 
-        void Sequence_ForwardRequest(SequenceContext context, Action<int> request, Action<AsyncResult> response)
+        internal static void Sequence_ForwardRequest(SequenceContext context, Action<int> request, Action<AsyncResult> response)
         {
             SequenceFunction _sequenceFunction = new SequenceFunction(Sequence_ForwardRequest_Proxy);
             if ((context == null))
