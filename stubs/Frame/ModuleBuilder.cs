@@ -45,6 +45,7 @@ namespace FdtFrame
         private readonly List<DeviceApplicationModule> _modules = new List<DeviceApplicationModule>();
         private readonly Dictionary<AbstractPort, RequiredServices> _services = new Dictionary<AbstractPort, RequiredServices>();
         private readonly Dictionary<AbstractPort, List<SequenceContext>> _activations = new Dictionary<AbstractPort, List<SequenceContext>>();
+        private readonly HashSet<AbstractPort> _failedStarts = new HashSet<AbstractPort>();
         private readonly Dictionary<DeviceApplicationModule, HashSet<DeviceApplicationModule>> _providers = new Dictionary<DeviceApplicationModule, HashSet<DeviceApplicationModule>>();
 
         /// <param name="redirect">maps a required (module type, port) to the one the frame binds instead</param>
@@ -238,13 +239,16 @@ namespace FdtFrame
         }
 
         /// <summary>
-        /// Initialize() of every port.
+        /// Initialize() of every port; a port whose Initialize fails goes no further in its start.
         /// </summary>
         public void Initialize()
         {
             foreach (AbstractPort port in AllPorts().ToList())
             {
-                Step(port, "Initialize", port.HostInitialize);
+                if (!Step(port, "Initialize", port.HostInitialize))
+                {
+                    _failedStarts.Add(port);
+                }
             }
         }
 
@@ -305,7 +309,7 @@ namespace FdtFrame
         /// </summary>
         public void InitializeServices()
         {
-            foreach (AbstractPort port in ProvidersFirst().SelectMany(m => m.Ports.OrderBy(p => p == m.MainPort ? 0 : 1)).ToList())
+            foreach (AbstractPort port in ProvidersFirst().SelectMany(m => m.Ports.OrderBy(p => p == m.MainPort ? 0 : 1)).Where(p => !_failedStarts.Contains(p)).ToList())
             {
                 RequiredServices services;
                 _services.TryGetValue(port, out services);
