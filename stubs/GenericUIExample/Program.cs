@@ -1,3 +1,4 @@
+// Stand-in for the library's caller: the example host of part 005 (a form with both GenericUI buttons).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
