@@ -37,14 +37,6 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
         }
 
         /// <summary>
-        /// The main port of the module, which runs the protocol plugin.
-        /// </summary>
-        internal FDTParameterAdapter Main
-        {
-            get { return this._Main; }
-        }
-
-        /// <summary>
         /// Registers the port at the main port of the module.
         /// </summary>
         protected override void Initialize()

@@ -28,11 +28,6 @@ namespace CoDIA.BasicDataTypes
             _arguments = arguments;
         }
 
-        public string ResourceSet
-        {
-            get { return _resourceSet; }
-        }
-
         public string Key
         {
             get { return _key; }

@@ -34,11 +34,6 @@ namespace CoDIA.Extension.Frameworks.DataObjects.DataAccessServiceProvider
             _client.ValueChanged += new EventHandler<SubscriptionValueChangedEventArgs>(OnValueChanged);
         }
 
-        public bool IsConnected
-        {
-            get { return _handle != null; }
-        }
-
         /// <summary>
         /// remotePathToLocalPath: remote path (string) to local path (string); toplevelNode: the
         /// local tree the local paths are relative to. The context finishes with the subscribe

@@ -58,15 +58,6 @@ namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.BaseModules.Protoc
             get { return null; }
         }
 
-        /// <summary>
-        /// The mirror of the bus parameters (null until the services are initialized with a bound
-        /// "BusParameterData" subscription server).
-        /// </summary>
-        public DataObjectsMirror ParameterAdapterMirror
-        {
-            get { return _parameterAdapterMirror; }
-        }
-
         public override IAbstractClient GetServiceClient(string portAliasName, Type requestedService)
         {
             return InternalGetServiceClient(portAliasName, requestedService);
@@ -153,14 +144,6 @@ namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.BaseModules.Protoc
         protected virtual void Sequence_DeactivateModule(SequenceContext context)
         {
             FinishTrivially(context);
-        }
-
-        /// <summary>
-        /// Host entry point: Sequence_ActivateOnlineServices(context).
-        /// </summary>
-        public void HostActivateOnlineServices(SequenceContext context)
-        {
-            Sequence_ActivateOnlineServices(context ?? new SequenceContext());
         }
 
         public void HostActivateOfflineServices(SequenceContext context)

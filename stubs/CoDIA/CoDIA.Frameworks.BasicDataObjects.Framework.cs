@@ -85,14 +85,6 @@ namespace CoDIA.Frameworks.BasicDataObjects.Framework
             return current;
         }
 
-        /// <summary>
-        /// The value object at path, or null.
-        /// </summary>
-        public static ValueObject FindValueObject(object root, string path)
-        {
-            return Find(root, path) as ValueObject;
-        }
-
         private static object Child(object node, string name)
         {
             BasicDataObjectTreenode treenode = node as BasicDataObjectTreenode;

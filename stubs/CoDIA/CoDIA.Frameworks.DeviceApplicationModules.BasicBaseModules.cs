@@ -486,14 +486,6 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.BasicBaseModules
         }
 
         /// <summary>
-        /// The flag given to the constructor (no effect here).
-        /// </summary>
-        public bool PortFlag
-        {
-            get { return _portFlag; }
-        }
-
-        /// <summary>
         /// The main port of the module.
         /// </summary>
         public MainPortBase MainPort

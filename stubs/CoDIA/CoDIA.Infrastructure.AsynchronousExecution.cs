@@ -352,20 +352,6 @@ namespace CoDIA.Infrastructure.AsynchronousExecution
         }
 
         /// <summary>
-        /// Number of sequences that are registered and not finished (for tests).
-        /// </summary>
-        public static int ActiveSequenceCount
-        {
-            get
-            {
-                lock (SyncRoot)
-                {
-                    return _contexts.Count;
-                }
-            }
-        }
-
-        /// <summary>
         /// Stores the parameters, sets position 0 and calls the context's SequenceFunction.
         /// </summary>
         public static void ExecuteSequence(SequenceContext context, params object[] parameters)

@@ -66,11 +66,6 @@ namespace CoDIA.Infrastructure.Text.xml.TemplateBasedXmlBuilder
             get { return _attributes; }
         }
 
-        public IList<XmlFragment> Elements
-        {
-            get { return _elements; }
-        }
-
         /// <summary>
         /// Text content written before the child elements (escaped).
         /// </summary>

@@ -18,11 +18,6 @@ namespace CoDIA.Service.Application.UserInteraction.FunctionExecutionService.Uti
             _hash = Guid.NewGuid();
         }
 
-        public Guid Hash
-        {
-            get { return _hash; }
-        }
-
         public override bool Equals(object obj)
         {
             FunctionHashHandle other = obj as FunctionHashHandle;

@@ -10,7 +10,4 @@ namespace CoDIA.Services.Application.DataAccess.DataSynchronizationService
     {
     }
 
-    public interface IDataSynchronizationClient : IAbstractClient
-    {
-    }
 }

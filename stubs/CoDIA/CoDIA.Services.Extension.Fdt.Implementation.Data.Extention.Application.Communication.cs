@@ -85,10 +85,6 @@ namespace CoDIA.Services.Extension.Fdt.Implementation.Data.Extention.Application
             get { return _xmlDocument; }
         }
 
-        public Guid ProtocolId
-        {
-            get { return _protocolId; }
-        }
     }
 
     /// <summary>

@@ -72,11 +72,6 @@ namespace CoDIA.Services.Implementation.ServiceData.Application.Communication.Tr
             get { return _commandNumber; }
         }
 
-        public eStatusType StatusType
-        {
-            get { return _statusType; }
-        }
-
         public byte ResponseCode
         {
             get { return _responseCode; }

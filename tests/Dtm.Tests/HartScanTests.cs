@@ -20,17 +20,9 @@ namespace Dtm.Tests
                 Assert.Contains("progress: closed", text);
                 Assert.Contains("(HART_CH2): finished: Success, 1 device(s)", text);
                 Assert.Contains("device: tag \"PT-101  \", manufacturer 0x26, device type 0x06", text);
+                // the device id is read most significant byte first
+                Assert.Contains("device id 0x123456, address 12 34 56,", text);
                 Assert.DoesNotContain(Environment.NewLine + "error:", text);
-            });
-        }
-
-        [Fact]
-        public void ScanReadsTheDeviceIdMostSignificantByteFirst()
-        {
-            HartTests.Run((frame, output) =>
-            {
-                frame.Execute("scan 2");
-                Assert.Contains("device id 0x123456, address 12 34 56,", output.ToString());
             });
         }
 

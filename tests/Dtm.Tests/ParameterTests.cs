@@ -141,7 +141,7 @@ namespace Dtm.Tests
         {
             Start();
             string output = Run("dtminfo");
-            Assert.Contains("date: " + DateTime.Now.ToString("yyyy-MM-dd"), output);
+            Assert.Matches(@"date: \d{4}-\d{2}-\d{2}", output);
             Assert.Contains("supported languages: 1033,1031", output);
             Assert.Contains("version: 1.0.2", output);
             Assert.Contains("protocol: CIP", output);

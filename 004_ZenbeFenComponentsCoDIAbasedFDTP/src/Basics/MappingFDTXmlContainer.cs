@@ -16,7 +16,6 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.Basics
     {
         private readonly Type _rootType;
         private readonly string _defaultNamespace;
-        private readonly bool _doValidation;
         private XmlSerializer _serializer;
 
         /// <summary>
@@ -31,32 +30,6 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.Basics
 
             _rootType = rootType;
             _defaultNamespace = defaultNamespace;
-            _doValidation = doValidation;
-        }
-
-        /// <summary>
-        /// Type of the root element.
-        /// </summary>
-        public Type RootType
-        {
-            get { return _rootType; }
-        }
-
-        /// <summary>
-        /// Namespace of the root element.
-        /// </summary>
-        public string DefaultNamespace
-        {
-            get { return _defaultNamespace; }
-        }
-
-        /// <summary>
-        /// Validation wish given to the constructor. The "x-schema:" schemas cannot be loaded here, so
-        /// Deserialize does not validate (see the notes of the typed Deserialize methods).
-        /// </summary>
-        public bool DoValidation
-        {
-            get { return _doValidation; }
         }
 
         /// <summary>

@@ -34,14 +34,6 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.Support
         }
         #endregion constructors
 
-        /// <summary>
-        /// Name of the protocol used in the answers.
-        /// </summary>
-        public string ProtocolName
-        {
-            get { return _protocolName; }
-        }
-
         #region IProtocolSpecifics implementation
 
         public void Sequence_GetBusInformationXMLDocument(SequenceContext context, FDTParameterAdapter main)

@@ -18,17 +18,9 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
             Serial
         };
 
-        private readonly eModbusType _modbusType;
-
         internal Modbus(eModbusType modbusType)
             : base("Modbus" + modbusType.ToString())
         {
-            _modbusType = modbusType;
-        }
-
-        public eModbusType ModbusType
-        {
-            get { return _modbusType; }
         }
     }
 }

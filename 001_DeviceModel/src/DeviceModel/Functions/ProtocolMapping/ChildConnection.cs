@@ -183,8 +183,11 @@ namespace DeviceModel.Functions.ProtocolMapping
       {
         Dispose();
       }
-      else if (_activeTransaction == null) // parked requests only: the first one replies and resumes the next
+      else if (_activeTransaction == null)
+      {
+        // parked requests only: the first one replies and resumes the next
         CoRoutine.ContinueSequence(_pendingTransactions.First());
+      }
 
       LogTrace.Method.TerminateNormally(this);
     }

@@ -153,12 +153,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         /// </summary>
         public void UnregisterNotification()
         {
-            _clientForServer.ConnectionClosing -= new ConnectionClosingNotificationHandler(ConnectionClosingNotificationFunction);
-            _clientForServer.ConnectionAborted -= new ConnectionAbortedNotificationHandler(ConnectionAbortedNotificationFunction);
-            _clientForServer.ProtectedStateChanged -= new ProtectedStateChangedNotificationHandler(ProtectedStateChangedNotificationFunction);
-            _clientForServer.LockStateChanged -= new LockStateChangedNotificationHandler(LockStateChangedNotificationFunction);
-            _clientForServer.CommunicationEnabled -= new CommunicationStateNotificationHandler(CommunicationEnabledNotificationFunction);
-            _clientForServer.CommunicationDisabled -= new CommunicationStateNotificationHandler(CommunicationDisabledNotificationFunction);
+            UnregisterConnectionNotification();
             _scanningAdapter.UnregisterNotification();
         }
 
@@ -168,19 +163,23 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         /// </summary>
         private void RegisterNotification()
         {
-            _clientForServer.ConnectionClosing -= new ConnectionClosingNotificationHandler(ConnectionClosingNotificationFunction);
-            _clientForServer.ConnectionAborted -= new ConnectionAbortedNotificationHandler(ConnectionAbortedNotificationFunction);
-            _clientForServer.ProtectedStateChanged -= new ProtectedStateChangedNotificationHandler(ProtectedStateChangedNotificationFunction);
-            _clientForServer.LockStateChanged -= new LockStateChangedNotificationHandler(LockStateChangedNotificationFunction);
-            _clientForServer.CommunicationEnabled -= new CommunicationStateNotificationHandler(CommunicationEnabledNotificationFunction);
-            _clientForServer.CommunicationDisabled -= new CommunicationStateNotificationHandler(CommunicationDisabledNotificationFunction);
-
+            UnregisterConnectionNotification();
             _clientForServer.ConnectionClosing += new ConnectionClosingNotificationHandler(ConnectionClosingNotificationFunction);
             _clientForServer.ConnectionAborted += new ConnectionAbortedNotificationHandler(ConnectionAbortedNotificationFunction);
             _clientForServer.ProtectedStateChanged += new ProtectedStateChangedNotificationHandler(ProtectedStateChangedNotificationFunction);
             _clientForServer.LockStateChanged += new LockStateChangedNotificationHandler(LockStateChangedNotificationFunction);
             _clientForServer.CommunicationEnabled += new CommunicationStateNotificationHandler(CommunicationEnabledNotificationFunction);
             _clientForServer.CommunicationDisabled += new CommunicationStateNotificationHandler(CommunicationDisabledNotificationFunction);
+        }
+
+        private void UnregisterConnectionNotification()
+        {
+            _clientForServer.ConnectionClosing -= new ConnectionClosingNotificationHandler(ConnectionClosingNotificationFunction);
+            _clientForServer.ConnectionAborted -= new ConnectionAbortedNotificationHandler(ConnectionAbortedNotificationFunction);
+            _clientForServer.ProtectedStateChanged -= new ProtectedStateChangedNotificationHandler(ProtectedStateChangedNotificationFunction);
+            _clientForServer.LockStateChanged -= new LockStateChangedNotificationHandler(LockStateChangedNotificationFunction);
+            _clientForServer.CommunicationEnabled -= new CommunicationStateNotificationHandler(CommunicationEnabledNotificationFunction);
+            _clientForServer.CommunicationDisabled -= new CommunicationStateNotificationHandler(CommunicationDisabledNotificationFunction);
         }
 
         /// <summary>
