@@ -74,13 +74,12 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuild
     }
 
     /// <summary>
-    /// A service the port requires: from port PortName of a module of type ModuleType, known to
-    /// the port as PortAlias.
+    /// What a required service attribute names: port PortName of a module of type ModuleType,
+    /// known to the requiring port as PortAlias, with the service interface.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
-    public class RequiredServiceAttribute : Attribute
+    public abstract class ServiceRequirementAttribute : Attribute
     {
-        public RequiredServiceAttribute(string moduleType, string portName, string portAlias, Type serviceInterface)
+        protected ServiceRequirementAttribute(string moduleType, string portName, string portAlias, Type serviceInterface)
         {
             ModuleType = moduleType;
             PortName = portName;
@@ -110,42 +109,32 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuild
     }
 
     /// <summary>
+    /// A service the port requires: from port PortName of a module of type ModuleType, known to
+    /// the port as PortAlias.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+    public class RequiredServiceAttribute : ServiceRequirementAttribute
+    {
+        public RequiredServiceAttribute(string moduleType, string portName, string portAlias, Type serviceInterface)
+            : base(moduleType, portName, portAlias, serviceInterface)
+        {
+        }
+    }
+
+    /// <summary>
     /// A required service that may be missing.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
-    public class OptionallyRequiredServiceAttribute : Attribute
+    public class OptionallyRequiredServiceAttribute : ServiceRequirementAttribute
     {
         public OptionallyRequiredServiceAttribute(string moduleType, string portName, string portAlias, Type serviceInterface)
+            : base(moduleType, portName, portAlias, serviceInterface)
         {
-            ModuleType = moduleType;
-            PortName = portName;
-            PortAlias = portAlias;
-            ServiceInterface = serviceInterface;
         }
 
         public OptionallyRequiredServiceAttribute(string portAlias, Type serviceInterface)
             : this(null, null, portAlias, serviceInterface)
         {
-        }
-
-        public string ModuleType
-        {
-            get; private set;
-        }
-
-        public string PortName
-        {
-            get; private set;
-        }
-
-        public string PortAlias
-        {
-            get; private set;
-        }
-
-        public Type ServiceInterface
-        {
-            get; private set;
         }
     }
 
@@ -154,34 +143,11 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuild
     /// again (Sequence_ReleaseDynamicServices).
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
-    public class DynamicRequiredServiceAttribute : Attribute
+    public class DynamicRequiredServiceAttribute : ServiceRequirementAttribute
     {
         public DynamicRequiredServiceAttribute(string moduleType, string portName, string portAlias, Type serviceInterface)
+            : base(moduleType, portName, portAlias, serviceInterface)
         {
-            ModuleType = moduleType;
-            PortName = portName;
-            PortAlias = portAlias;
-            ServiceInterface = serviceInterface;
-        }
-
-        public string ModuleType
-        {
-            get; private set;
-        }
-
-        public string PortName
-        {
-            get; private set;
-        }
-
-        public string PortAlias
-        {
-            get; private set;
-        }
-
-        public Type ServiceInterface
-        {
-            get; private set;
         }
     }
 }

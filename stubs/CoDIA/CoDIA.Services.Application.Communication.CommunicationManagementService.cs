@@ -105,20 +105,7 @@ namespace CoDIA.Services.Application.Communication.CommunicationManagementServic
             {
                 return false;
             }
-            ArrayList mine = GetHashData();
-            ArrayList theirs = other.GetHashData();
-            if (mine.Count != theirs.Count)
-            {
-                return false;
-            }
-            for (int i = 0; i < mine.Count; i++)
-            {
-                if (!Equals(mine[i], theirs[i]))
-                {
-                    return false;
-                }
-            }
-            return true;
+            return HashData.AreEqual(GetHashData(), other.GetHashData());
         }
 
         public override int GetHashCode()
@@ -127,12 +114,7 @@ namespace CoDIA.Services.Application.Communication.CommunicationManagementServic
             {
                 return base.GetHashCode();
             }
-            int hash = GetType().GetHashCode();
-            foreach (object field in GetHashData())
-            {
-                hash = unchecked(hash * 31 + (field == null ? 0 : field.GetHashCode()));
-            }
-            return hash;
+            return HashData.GetHashCode(GetType(), GetHashData());
         }
     }
 

@@ -60,30 +60,12 @@ namespace CoDIA.Services.Application.Communication
             {
                 return false;
             }
-            ArrayList mine = GetHashData();
-            ArrayList theirs = other.GetHashData();
-            if (mine.Count != theirs.Count)
-            {
-                return false;
-            }
-            for (int i = 0; i < mine.Count; i++)
-            {
-                if (!Equals(mine[i], theirs[i]))
-                {
-                    return false;
-                }
-            }
-            return true;
+            return HashData.AreEqual(GetHashData(), other.GetHashData());
         }
 
         public override int GetHashCode()
         {
-            int hash = GetType().GetHashCode();
-            foreach (object field in GetHashData())
-            {
-                hash = unchecked(hash * 31 + (field == null ? 0 : field.GetHashCode()));
-            }
-            return hash;
+            return HashData.GetHashCode(GetType(), GetHashData());
         }
 
         public static bool operator ==(ConnectionHandle left, ConnectionHandle right)
@@ -107,6 +89,39 @@ namespace CoDIA.Services.Application.Communication
         public override string ToString()
         {
             return string.Format("ConnectionName={0},ClientReference={1}", _connectionName, _clientReference);
+        }
+    }
+
+    /// <summary>
+    /// Equality and hash code over the identity fields of a handle or parameter object
+    /// (OnGetHashData), together with its type.
+    /// </summary>
+    internal static class HashData
+    {
+        internal static bool AreEqual(ArrayList mine, ArrayList theirs)
+        {
+            if (mine.Count != theirs.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < mine.Count; i++)
+            {
+                if (!Equals(mine[i], theirs[i]))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        internal static int GetHashCode(Type type, ArrayList fields)
+        {
+            int hash = type.GetHashCode();
+            foreach (object field in fields)
+            {
+                hash = unchecked(hash * 31 + (field == null ? 0 : field.GetHashCode()));
+            }
+            return hash;
         }
     }
 }
