@@ -16,8 +16,6 @@ namespace CoDIA.Services.Implementation.Clients.Application.Communication.Commun
 
     public delegate void ProtectedStateChangedNotificationHandler(ConnectionHandle handle, bool newState);
 
-    public delegate void CommunicationStateNotificationHandler();
-
     /// <summary>
     /// The typed answers a CommunicationManagementClient hands to the waiting sequence
     /// (context.ExecutionResult.Result). ResponseParameters keep the order of the answer's arguments
@@ -122,8 +120,6 @@ namespace CoDIA.Services.Implementation.Clients.Application.Communication.Commun
         public event ConnectionClosingNotificationHandler ConnectionClosing;
         public event ConnectionAbortedNotificationHandler ConnectionAborted;
         public event ProtectedStateChangedNotificationHandler ProtectedStateChanged;
-        public event CommunicationStateNotificationHandler CommunicationEnabled;
-        public event CommunicationStateNotificationHandler CommunicationDisabled;
 
         public CommunicationManagementClient()
         {
@@ -184,20 +180,10 @@ namespace CoDIA.Services.Implementation.Clients.Application.Communication.Commun
 
         public virtual void CommunicationEnabledNotification()
         {
-            CommunicationStateNotificationHandler handler = CommunicationEnabled;
-            if (handler != null)
-            {
-                handler();
-            }
         }
 
         public virtual void CommunicationDisabledNotification()
         {
-            CommunicationStateNotificationHandler handler = CommunicationDisabled;
-            if (handler != null)
-            {
-                handler();
-            }
         }
 
         public virtual void ProtectedStateChangedNotification(ConnectionHandle handle, bool newState)

@@ -107,7 +107,7 @@ namespace FdtFrame
             return context;
         }
 
-        #region issue 11: bus parameters, mirrors, release ports, DTM information
+        #region bus parameters and device data
 
         [FrameCommand("busparameters", "", "show the bus parameters (read through the adapter's PORT_BUSPARAMETER)")]
         private static void ShowBusParameters(Frame frame, string[] args)
@@ -188,7 +188,7 @@ namespace FdtFrame
 
         #endregion
 
-        #region issue 12: FDT parameter requests
+        #region FDT parameter documents
 
         [FrameCommand("getbusinfo", "", "get the FDT bus information")]
         private static void GetBusInformation(Frame frame, string[] args)

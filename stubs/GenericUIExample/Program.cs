@@ -133,7 +133,7 @@ namespace GenericUIExample
         static void Print(string name)
         {
             GuiBarButtonItem button = Buttons[name];
-            Console.WriteLine("{0} button: text='{1}' tooltip='{2}' enabled={3} image={4}", name, button.Text, button.Tooltip, button.Enabled, PictureName(button.Image));
+            Console.WriteLine("{0} button: text='{1}' tooltip='{2}' enabled={3} image={4}", name, button.Text, button.ToolTipText, button.Enabled, PictureName(button.Image));
         }
 
         static string PictureName(Image image)

@@ -53,7 +53,6 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.Basics
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
             settings.OmitXmlDeclaration = true;
-            settings.Encoding = new UTF8Encoding(false);
 
             StringBuilder sb = new StringBuilder();
             using (XmlWriter writer = XmlWriter.Create(sb, settings))

@@ -8,13 +8,10 @@ namespace ZenbeFen.Frameworks.GenericUI.Presentation.Components {
 	/// Base of the GenericUI toolbar buttons, on a plain Windows Forms ToolStripButton.
 	/// </summary>
 	public class GuiBarButtonItem : ToolStripButton {
-		private string _glyph;
-
 		/// <summary>
 		/// Text shown when the mouse rests on the button.
 		/// </summary>
 		public string Tooltip {
-			get { return ToolTipText; }
 			set { ToolTipText = value; }
 		}
 
@@ -23,9 +20,7 @@ namespace ZenbeFen.Frameworks.GenericUI.Presentation.Components {
 		/// read into memory, so the file is not kept open.
 		/// </summary>
 		public string Glyph {
-			get { return _glyph; }
 			set {
-				_glyph = value;
 				Image oldImage = Image;
 				if (string.IsNullOrEmpty(value)) {
 					Image = null;

@@ -57,7 +57,15 @@ namespace ZenbeFen.Components.CoDIA.DeviceModel
 
         private ITransactionManagementServer _transactionManagementServer;
         private IMessagingServer _messagingServer;
-        public IMessagingServer MessagingServer { get { return _messagingServer; } } // read by ChannelSubToplogyPort
+
+        /// <summary>
+        /// Set from the required services during InitializeServicesRequest; read by
+        /// ChannelSubToplogyPort.
+        /// </summary>
+        public IMessagingServer MessagingServer
+        {
+            get { return _messagingServer; }
+        }
 
         /// <summary>
         /// Set from the required services during InitializeServicesRequest, so it is null before

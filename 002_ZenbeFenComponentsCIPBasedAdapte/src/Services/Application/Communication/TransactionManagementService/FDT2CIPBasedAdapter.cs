@@ -14,7 +14,6 @@ using CoDIA.Services.Application.Communication.ScanningService;
 using CoDIA.Services.Application.Communication.TransactionManagementService;
 using CoDIA.Services.Application.Communication.TransactionManagementService.Enumerations;
 using CoDIA.Services.Extension.Fdt.Implementation.Data.Extention.Application.Communication;
-using CoDIA.Services.Implementation;
 using CoDIA.Services.Implementation.Clients.Application.Communication.CommunicationManagementService;
 using CoDIA.Services.Implementation.Clients.Application.Communication.ScanningService;
 using CoDIA.Services.Implementation.Clients.Application.Communication.TransactionManagementService;
@@ -35,7 +34,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
     /// open is answered with a communication error without asking the CIP server.
     /// </summary>
     public class FDT2CIPBasedAdapter :
-        ServiceBase,
         ITransactionManagementServer,
         IScanningServer
     {
@@ -60,23 +58,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         FDT2CIPScanningAdapter _scanningAdapter = new FDT2CIPScanningAdapter();
 
         #endregion Private Data Fields
-
-        #region Constructor & Destructor
-
-        /// <summary>
-        /// Detaches the notification handlers and drops the references to the server and the client.
-        /// </summary>
-        protected override void DisposeService()
-        {
-            UnregisterNotification();
-
-            _client = null;
-            _server = null;
-
-            base.DisposeService();
-        }
-
-        #endregion Constructor & Destructor
 
         #region Properties
 
@@ -168,8 +149,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
             _clientForServer.ConnectionAborted += new ConnectionAbortedNotificationHandler(ConnectionAbortedNotificationFunction);
             _clientForServer.ProtectedStateChanged += new ProtectedStateChangedNotificationHandler(ProtectedStateChangedNotificationFunction);
             _clientForServer.LockStateChanged += new LockStateChangedNotificationHandler(LockStateChangedNotificationFunction);
-            _clientForServer.CommunicationEnabled += new CommunicationStateNotificationHandler(CommunicationEnabledNotificationFunction);
-            _clientForServer.CommunicationDisabled += new CommunicationStateNotificationHandler(CommunicationDisabledNotificationFunction);
         }
 
         private void UnregisterConnectionNotification()
@@ -178,8 +157,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
             _clientForServer.ConnectionAborted -= new ConnectionAbortedNotificationHandler(ConnectionAbortedNotificationFunction);
             _clientForServer.ProtectedStateChanged -= new ProtectedStateChangedNotificationHandler(ProtectedStateChangedNotificationFunction);
             _clientForServer.LockStateChanged -= new LockStateChangedNotificationHandler(LockStateChangedNotificationFunction);
-            _clientForServer.CommunicationEnabled -= new CommunicationStateNotificationHandler(CommunicationEnabledNotificationFunction);
-            _clientForServer.CommunicationDisabled -= new CommunicationStateNotificationHandler(CommunicationDisabledNotificationFunction);
         }
 
         /// <summary>
@@ -205,16 +182,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Services.Application.Communication
         private void LockStateChangedNotificationFunction(ConnectionHandle handle, bool newLockState)
         {
             _client.LockStateChangedNotification(handle, newLockState);
-        }
-
-        private void CommunicationEnabledNotificationFunction()
-        {
-            _client.CommunicationEnabledNotification();
-        }
-
-        private void CommunicationDisabledNotificationFunction()
-        {
-            _client.CommunicationDisabledNotification();
         }
 
         #endregion Notifications
