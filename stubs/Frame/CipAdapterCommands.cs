@@ -96,6 +96,17 @@ namespace FdtFrame
             ChildCipDtm.Of(frame).Disconnect(args[0]);
         }
 
+        [FrameCommand("cip-child-abort", "<reference>", "the child CIP DTM aborts its connection; prints the answer")]
+        private static void ChildAbort(Frame frame, string[] args)
+        {
+            if (args.Length < 1)
+            {
+                frame.Print("usage: cip-child-abort <reference>");
+                return;
+            }
+            ChildCipDtm.Of(frame).Abort(args[0]);
+        }
+
         [FrameCommand("cip-scan", "", "the frame scans the gateway's CIP network through FDT2CIPPort; prints the ScanIdentifications XML")]
         private static void ChildScan(Frame frame, string[] args)
         {
@@ -367,6 +378,19 @@ namespace FdtFrame
                 ConnectionHandle handle;
                 _connections.TryGetValue(data.CommunicationReference ?? string.Empty, out handle);
                 Server.CloseConnectionRequest(++_lastRequestId, handle, data.RequestParameters);
+            }
+        }
+
+        public void Abort(string communicationReference)
+        {
+            string xml = string.Format("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<FDT {0}>\n  <Abort communicationReference=\"{1}\" />\n</FDT>",
+                Namespaces, SecurityElement.Escape(communicationReference));
+            AbortResponseData data = Translate<AbortResponseData>(xml, (t, id) => t.AbortRequest(id, new AbortRequestData(xml)));
+            if (data != null)
+            {
+                ConnectionHandle handle;
+                _connections.TryGetValue(data.CommunicationReference ?? string.Empty, out handle);
+                Server.AbortConnectionRequest(++_lastRequestId, handle, data.RequestParameters);
             }
         }
 

@@ -1,7 +1,9 @@
 // Stand-in for the FDT frame application that loads the gateway DTM: it reads the DTM's module settings and
 // the device file, starts the simulated gateway, builds the DTM's modules (ModuleBuilder), binds their
-// required services as ../shared DESIGN "Bindings the frame makes" says, runs their life cycle, and then
-// runs the frame commands (FrameCommands) through its message loop.
+// required services from the ports' attributes (to the DTM port that provides each; the device model's
+// "Communication" straight to the CIP adapter's CIP2FDTPort; the rest to the parent EtherNet/IP channel, the
+// simulated gateway's CIP server and the frame services), runs their life cycle, and then runs the frame
+// commands (FrameCommands) through its message loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,9 +37,9 @@ namespace FdtFrame
         };
 
         /// <summary>
-        /// Longest time the frame waits for the DTM to go idle after a command.
+        /// Longest time the frame waits for the DTM to go idle after a command (a test may shorten it).
         /// </summary>
-        public static readonly TimeSpan MaxWait = TimeSpan.FromSeconds(120);
+        public TimeSpan MaxWait { get; set; } = TimeSpan.FromSeconds(120);
 
         private readonly TextWriter _out;
         private Action<string> _logListener;

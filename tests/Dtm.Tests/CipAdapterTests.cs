@@ -127,10 +127,14 @@ namespace Dtm.Tests
         }
 
         [Fact]
-        public void DataExchangeOnAConnectionThatIsNotOpenGetsACommunicationError()
+        public void DataExchangeOnAnAbortedConnectionGetsACommunicationError()
         {
-            string exchange = Run("cip-child-xchg 4B8AB92B-B522-4D00-AD52-7C8EB7874526 0x5E 0x35D 2 02");
+            string reference = CommunicationReference(Run("cip-child-connect"));
+            string abort = Run("cip-child-abort " + reference);
+            string exchange = Run("cip-child-xchg " + reference + " 0x5E 0x35D 2 02");
 
+            Assert.Contains("<Abort communicationReference=\"" + reference + "\" />", abort);
+            Assert.Contains("child: abort response (Success)", abort);
             Assert.Contains("child: transaction response (InvalidConnectionHandleException: Invalid connection handle.)\n", exchange);
             Assert.Contains("<fdt:CommunicationError communicationError=\"Other\" errorCode=\"01\" />", exchange);
             Assert.DoesNotContain("DataExchangeResponse", exchange);

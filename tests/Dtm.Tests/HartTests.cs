@@ -73,6 +73,8 @@ namespace Dtm.Tests
         {
             Run((frame, output) =>
             {
+                // the abort follows the third retry at once: retries that never end fail within seconds
+                frame.MaxWait = TimeSpan.FromSeconds(3);
                 frame.Execute("hart 3 0");
                 string text = output.ToString();
                 int noResponse = text.IndexOf("message: Communication error: No response from HART device.", StringComparison.Ordinal);

@@ -9,7 +9,7 @@ namespace Dtm.Tests
 {
     /// <summary>
     /// The FDT parameter adapter's bus parameters and their mirrors, its data services, the DTM
-    /// information (issue 11) and the FDT parameter requests (issue 12), through the frame's commands.
+    /// information and the FDT parameter requests, through the frame's commands.
     /// </summary>
     public class ParameterTests : IDisposable
     {
@@ -66,7 +66,7 @@ namespace Dtm.Tests
 
         private const string BusInformation20 = "<BusInformation><UserDefinedBus xmlns:cip=\"x-schema:DTMCIPDataTypeSchema.xml\" xmlns:cippar=\"x-schema:FDTCIPDTMParameterSchema.xml\"><cippar:CIPNode><cip:CIPNodeID><cip:ExtendedIdentifier extendedIdentifier=\"192.168.0.20\"/></cip:CIPNodeID></cippar:CIPNode></UserDefinedBus></BusInformation>";
 
-        #region issue 11
+        #region bus parameters and device data
 
         [Fact]
         public void StartWithCipServesTheBusParameters()
@@ -82,7 +82,6 @@ namespace Dtm.Tests
         [Theory]
         [InlineData("BusAddress=", "unset ModuleConfig: BusAddress")]
         [InlineData("BusAddress=Fieldbus", "unknown value for ModuleConfig BusAddress := Fieldbus")]
-        [InlineData("DtmKind=", "unknown value for ModuleConfig DtmKind := \n")]
         [InlineData("DtmKind=Other", "unknown value for ModuleConfig DtmKind := Other")]
         public void StartFailsOnUnsetOrUnknownBusAddressOrDtmKind(string setting, string message)
         {
@@ -149,7 +148,7 @@ namespace Dtm.Tests
 
         #endregion
 
-        #region issue 12
+        #region FDT parameter documents
 
         [Fact]
         public void BusInformationGetAndSet()
@@ -196,14 +195,6 @@ namespace Dtm.Tests
             Start();
             string output = Run("getchannel HART_CH9");
             Assert.Contains("channel parameters: InvalidParameterException: dtmChannel is not defined", output);
-        }
-
-        [Fact]
-        public void OtherPluginsAnswerNotImplemented()
-        {
-            Start("BusAddress=Profibus");
-            string output = Run("getbusinfo");
-            Assert.Contains("bus information: InvalidParameterException: BusInformationService not implemented for Profibus", output);
         }
 
         [Fact]

@@ -38,7 +38,8 @@ namespace Dtm.Tests
                 "child-add HART_CH1 TT-203-DTM 7",
                 "child-remove HART_CH1 TT-202-DTM",
                 "child-remove HART_CH2 PT-101-DTM",
-                "children-addresses HART_CH1 <list/>");
+                "children-addresses HART_CH1 <list/>",
+                "child-remove HART_CH1 TT-203-DTM");
 
             string zero = TopologyCommands.ChildDocument("0").Replace("\"/>", "\" />");
             Assert.Contains("ValidateAddChildDtmResponse(1): Success\nAddChildDtmResponse(2): Success\nchild TT-202-DTM on HART_CH1: " + zero, output.Replace("\r", ""));
@@ -47,6 +48,8 @@ namespace Dtm.Tests
             // PT-101-DTM was in the frame's project before the first validate: the DTM counted it
             Assert.Contains("ValidateRemoveChildDtmResponse(7): Success\nRemoveChildDtmResponse(8): Success", output.Replace("\r", ""));
             Assert.Contains("SetChildrenAdressesResponse(9): Success, <list/>\nchild TT-203-DTM on HART_CH1: " + zero, output.Replace("\r", ""));
+            // both children of HART_CH1 were counted: the second is removed too
+            Assert.Contains("ValidateRemoveChildDtmResponse(10): Success\nRemoveChildDtmResponse(11): Success", output.Replace("\r", ""));
             string commands = output.Substring(output.IndexOf("> child-add", StringComparison.Ordinal));
             Assert.DoesNotContain("message:", commands);
             Assert.DoesNotContain("error:", commands);

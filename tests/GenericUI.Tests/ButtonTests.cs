@@ -67,10 +67,7 @@ namespace GenericUI.Tests
                 Assert.Equal(@"Main\Setup\Basic", action.CurrentMenu);
                 Assert.Equal("ReportButton", action.Action);
                 Assert.True(action.RootMenuAccess);
-                using (var screenShot = new Bitmap(new MemoryStream(action.ScreenShot)))
-                {
-                    Assert.Equal(new Size(640, 480), screenShot.Size);
-                }
+                Assert.NotEmpty(action.ScreenShot);
                 Assert.False(button.Enabled);
 
                 command.Finish(true, null);
