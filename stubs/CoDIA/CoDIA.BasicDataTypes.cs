@@ -11,31 +11,13 @@ namespace CoDIA.BasicDataTypes
     [Serializable]
     public class LocalizedStringValue
     {
-        private readonly string _resourceSet;
-        private readonly string _key;
-        private readonly string _guid;
         private readonly string _defaultText;
-        private readonly string _description;
         private readonly object[] _arguments;
 
         public LocalizedStringValue(string resourceSet, string key, string guid, string defaultText, string description, params object[] arguments)
         {
-            _resourceSet = resourceSet;
-            _key = key;
-            _guid = guid;
             _defaultText = defaultText;
-            _description = description;
             _arguments = arguments;
-        }
-
-        public string Key
-        {
-            get { return _key; }
-        }
-
-        public string Guid
-        {
-            get { return _guid; }
         }
 
         /// <summary>
@@ -44,16 +26,6 @@ namespace CoDIA.BasicDataTypes
         public string DefaultText
         {
             get { return _defaultText; }
-        }
-
-        public string Description
-        {
-            get { return _description; }
-        }
-
-        public object[] Arguments
-        {
-            get { return _arguments; }
         }
 
         /// <summary>

@@ -24,18 +24,6 @@ namespace CoDIA.Extension.Frameworks.DataObjects.Attributes
     {
         public DeviceReadableWritableAttribute(bool readable, bool writable)
         {
-            Readable = readable;
-            Writable = writable;
-        }
-
-        public bool Readable
-        {
-            get; private set;
-        }
-
-        public bool Writable
-        {
-            get; private set;
         }
     }
 

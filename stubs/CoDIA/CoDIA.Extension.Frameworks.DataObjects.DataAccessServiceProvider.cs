@@ -87,12 +87,10 @@ namespace CoDIA.Extension.Frameworks.DataObjects.DataAccessServiceProvider
                 remotePaths.Sort(StringComparer.Ordinal);
                 context.PushObject(remotePaths.ToArray());
                 _server.SubscribeRequest(context.RequestIdentifier, remotePaths.ToArray());
-                context.Yield();
                 if (context.WaitForResponse(1))
                 {
                     return;
                 }
-                context.BreakAfterYield = true;
             }
 
             string[] paths = (string[])context.PopObject();
@@ -156,12 +154,10 @@ namespace CoDIA.Extension.Frameworks.DataObjects.DataAccessServiceProvider
                 _handle = null;
                 _localObjects.Clear();
                 _server.UnsubscribeRequest(context.RequestIdentifier, handle);
-                context.Yield();
                 if (context.WaitForResponse(1))
                 {
                     return;
                 }
-                context.BreakAfterYield = true;
             }
             AsyncResult result = context.ExecutionResult.Result;
             context.SetSequenceResult(result != null && result.ResponseCode != null ? result.ResponseCode : CoDIAException.Success);

@@ -21,7 +21,6 @@ namespace CoDIA.Extension.Frameworks.DataObjects.Framework
     /// </summary>
     public class DataObjectContainerBase : IDataObjectNavigation, IBasicDataObjectToplevelTreenode, DataObjectPath.ISubnodeContainer
     {
-        private readonly DataObjectDecoratorAttributeBase[] _attributes;
         private readonly Dictionary<string, object> _subnodes = new Dictionary<string, object>();
         private DataObjectContainerBase _parent;
 
@@ -32,7 +31,6 @@ namespace CoDIA.Extension.Frameworks.DataObjects.Framework
 
         public DataObjectContainerBase(AttributesProvider attributesProvider)
         {
-            _attributes = (attributesProvider != null ? attributesProvider() : null) ?? new DataObjectDecoratorAttributeBase[0];
             // Field initializers of derived classes have run already: link and name the children.
             foreach (FieldInfo field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
@@ -41,7 +39,6 @@ namespace CoDIA.Extension.Frameworks.DataObjects.Framework
                 if (container != null && container._parent == null && !object.ReferenceEquals(container, this))
                 {
                     container._parent = this;
-                    container.Name = field.Name;
                 }
                 ValueObject value = child as ValueObject;
                 if (value != null && value.Name == null)
@@ -49,24 +46,6 @@ namespace CoDIA.Extension.Frameworks.DataObjects.Framework
                     value.Name = field.Name;
                 }
             }
-        }
-
-        public DataObjectDecoratorAttributeBase[] Attributes
-        {
-            get { return _attributes; }
-        }
-
-        /// <summary>
-        /// The field name in the parent container (null for a root).
-        /// </summary>
-        public string Name
-        {
-            get; set;
-        }
-
-        public DataObjectContainerBase Parent
-        {
-            get { return _parent; }
         }
 
         /// <summary>

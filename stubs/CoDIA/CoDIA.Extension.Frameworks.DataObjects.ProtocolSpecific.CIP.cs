@@ -59,10 +59,6 @@ namespace CoDIA.Extension.Frameworks.DataObjects.ProtocolSpecific.CIP
 
         public readonly CoDIA.Extension.Frameworks.DataObjects.StringDataObject SerialNumber = new CoDIA.Extension.Frameworks.DataObjects.StringDataObject();
 
-        public CIPDeviceAddressContainer()
-        {
-        }
-
         public CIPDeviceAddressContainer(AttributesProvider attributesProvider)
             : base(attributesProvider)
         {

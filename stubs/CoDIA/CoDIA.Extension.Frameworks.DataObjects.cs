@@ -12,8 +12,6 @@ namespace CoDIA.Extension.Frameworks.DataObjects
     /// </summary>
     public class StringDataObject : ValueObject
     {
-        private readonly DataObjectDecoratorAttributeBase[] _attributes;
-
         public StringDataObject()
             : this(null)
         {
@@ -21,19 +19,14 @@ namespace CoDIA.Extension.Frameworks.DataObjects
 
         public StringDataObject(AttributesProvider attributesProvider)
         {
-            _attributes = (attributesProvider != null ? attributesProvider() : null) ?? new DataObjectDecoratorAttributeBase[0];
-            foreach (DataObjectDecoratorAttributeBase attribute in _attributes)
+            DataObjectDecoratorAttributeBase[] attributes = (attributesProvider != null ? attributesProvider() : null) ?? new DataObjectDecoratorAttributeBase[0];
+            foreach (DataObjectDecoratorAttributeBase attribute in attributes)
             {
                 if (attribute != null)
                 {
                     attribute.Apply(this);
                 }
             }
-        }
-
-        public DataObjectDecoratorAttributeBase[] Attributes
-        {
-            get { return _attributes; }
         }
 
         public string Value

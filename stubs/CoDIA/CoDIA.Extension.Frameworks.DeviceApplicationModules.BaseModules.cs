@@ -20,12 +20,10 @@ namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.BaseModules
     public class DataObjectContainerDatasetBase : DataObjectContainerBase
     {
         private readonly DataObjectContainerBase _container;
-        private readonly int _flags;
 
         public DataObjectContainerDatasetBase(DataObjectContainerBase container, int flags)
         {
             _container = container;
-            _flags = flags;
             NameValueObjects();
         }
 
@@ -35,19 +33,6 @@ namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.BaseModules
         public DataObjectContainerBase DataObjectContainer
         {
             get { return _container; }
-        }
-
-        public int Flags
-        {
-            get { return _flags; }
-        }
-
-        /// <summary>
-        /// The object that initialized the tree (InitializeTree).
-        /// </summary>
-        public object Owner
-        {
-            get; private set;
         }
 
         public override DataObjectContainerBase ToplevelTreenode
@@ -77,7 +62,6 @@ namespace CoDIA.Extension.Frameworks.DeviceApplicationModules.BaseModules
         /// </summary>
         public void InitializeTree(object owner, IResourceManager resourceManager)
         {
-            Owner = owner;
             NameValueObjects();
         }
 

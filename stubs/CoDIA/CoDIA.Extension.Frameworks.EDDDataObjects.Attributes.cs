@@ -10,12 +10,6 @@ namespace CoDIA.Extension.Frameworks.EDDDataObjects.Attributes
     {
         public EDDStringSizeAttribute(int size)
         {
-            Size = size;
-        }
-
-        public int Size
-        {
-            get; private set;
         }
     }
 }

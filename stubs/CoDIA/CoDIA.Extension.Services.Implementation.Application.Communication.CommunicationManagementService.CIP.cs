@@ -11,9 +11,7 @@ namespace CoDIA.Extension.Services.Implementation.Application.Communication.Comm
     public enum CommunicationType
     {
         /// <summary>The client sends explicit requests.</summary>
-        Active,
-        /// <summary>The client only listens.</summary>
-        Passive
+        Active
     }
 
     /// <summary>
@@ -50,10 +48,6 @@ namespace CoDIA.Extension.Services.Implementation.Application.Communication.Comm
     public class CIPOpenResponseParameters : OpenResponseParameters
     {
         private readonly CIPDevice _cipDevice;
-
-        public CIPOpenResponseParameters()
-        {
-        }
 
         public CIPOpenResponseParameters(CIPDevice cipDevice)
         {

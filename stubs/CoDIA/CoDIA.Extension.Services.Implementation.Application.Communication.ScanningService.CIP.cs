@@ -7,29 +7,6 @@ using CoDIA.Services.Application.Communication.ScanningService;
 
 namespace CoDIA.Extension.Services.Implementation.Application.Communication.ScanningService.CIP
 {
-    /// <summary>
-    /// Scan of a CIP network or of the node named by CIPPath (null: the whole network the server reaches).
-    /// </summary>
-    [Serializable]
-    public class CIPScanParameters : ScanParameters
-    {
-        private readonly CIPPath _cipPath;
-
-        public CIPScanParameters()
-        {
-        }
-
-        public CIPScanParameters(CIPPath cipPath)
-        {
-            _cipPath = cipPath;
-        }
-
-        public CIPPath CIPPath
-        {
-            get { return _cipPath; }
-        }
-    }
-
     [Serializable]
     public class CIPScanningHandle : ScanningHandle
     {
@@ -53,11 +30,6 @@ namespace CoDIA.Extension.Services.Implementation.Application.Communication.Scan
         public CIPDevice CIPDevice
         {
             get { return _cipDevice; }
-        }
-
-        public CIPPath CIPPath
-        {
-            get { return _cipPath; }
         }
 
         public override string ToString()

@@ -68,11 +68,6 @@ namespace CoDIA.Extension.Services.Implementation.Application.Communication.Tran
             ExtendedIdentifier = extendedIdentifier;
         }
 
-        public CIPNodeID(ShortIdentifier shortIdentifier)
-        {
-            ShortIdentifier = shortIdentifier;
-        }
-
         public override string ToString()
         {
             if (ExtendedIdentifier != null)
@@ -112,11 +107,6 @@ namespace CoDIA.Extension.Services.Implementation.Application.Communication.Tran
         public ShortIdentifier()
         {
         }
-
-        public ShortIdentifier(byte shortIdentifier)
-        {
-            this.shortIdentifier = shortIdentifier;
-        }
     }
 
     /// <summary>
@@ -148,13 +138,6 @@ namespace CoDIA.Extension.Services.Implementation.Application.Communication.Tran
         {
             this.classID = classID;
             this.instanceID = instanceID;
-        }
-
-        public CIPObjectAddress(ushort classID, ushort instanceID, ushort attributeID)
-            : this(classID, instanceID)
-        {
-            this.attributeID = attributeID;
-            this.attributeIDSpecified = true;
         }
 
         public override string ToString()

@@ -51,14 +51,6 @@ namespace CoDIA.Frameworks.BasicDataObjects
         }
 
         /// <summary>
-        /// Whether the value is kept with the module's persistent data ([Persistent]).
-        /// </summary>
-        public bool Persistent
-        {
-            get; set;
-        }
-
-        /// <summary>
         /// The value, backed by <c>_value</c>.
         /// </summary>
         public virtual object VariantValue
@@ -102,11 +94,6 @@ namespace CoDIA.Frameworks.BasicDataObjects
     {
         public StringDataObject()
         {
-        }
-
-        public StringDataObject(string initial)
-        {
-            _value = initial;
         }
 
         public string Value
@@ -202,7 +189,7 @@ namespace CoDIA.Frameworks.BasicDataObjects
         /// <summary>
         /// Names the container, creates every public data object field that is null (with its
         /// parameterless constructor), names them "name.field", applies [StringDefault], and
-        /// marks [Persistent] and [DAWritable] objects. Nested containers are initialized too.
+        /// marks [DAWritable] objects. Nested containers are initialized too.
         /// </summary>
         public void InitializeFull(string name)
         {
@@ -220,7 +207,6 @@ namespace CoDIA.Frameworks.BasicDataObjects
                     }
                     dataObject.Name = field.Name;
                     dataObject.Path = name + "." + field.Name;
-                    dataObject.Persistent = field.IsDefined(typeof(PersistentAttribute), true);
                     dataObject.DAWritable = field.IsDefined(typeof(DAWritableAttribute), true);
                     StringDefaultAttribute stringDefault = (StringDefaultAttribute)Attribute.GetCustomAttribute(field, typeof(StringDefaultAttribute), true);
                     if (stringDefault != null)

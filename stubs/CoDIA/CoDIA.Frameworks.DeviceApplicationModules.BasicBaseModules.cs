@@ -31,7 +31,6 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.BasicBaseModules
         {
             ModuleName = moduleName;
             ModuleType = moduleType;
-            ApplicationServer = new ApplicationServer();
             ResourceManager = new DefaultResourceManager();
         }
 
@@ -478,11 +477,8 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.BasicBaseModules
     /// </summary>
     public abstract class DynamicPortBase : AbstractPort
     {
-        private readonly bool _portFlag;
-
         protected DynamicPortBase(bool portFlag)
         {
-            _portFlag = portFlag;
         }
 
         /// <summary>

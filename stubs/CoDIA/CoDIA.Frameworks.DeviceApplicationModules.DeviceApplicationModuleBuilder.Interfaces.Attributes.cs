@@ -26,7 +26,7 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuild
     }
 
     /// <summary>
-    /// Marks a dynamic port class: the port name other modules require it by, and its name.
+    /// Marks a dynamic port class: the port name other modules require it by.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public class PortDefinitionAttribute : Attribute
@@ -34,15 +34,9 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuild
         public PortDefinitionAttribute(string portName, string portClassName)
         {
             PortName = portName;
-            PortClassName = portClassName;
         }
 
         public string PortName
-        {
-            get; private set;
-        }
-
-        public string PortClassName
         {
             get; private set;
         }

@@ -17,7 +17,6 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuild
     public class RequiredServices
     {
         private readonly Dictionary<string, object> _services = new Dictionary<string, object>();
-        private readonly List<KeyValuePair<string, Type>> _keys = new List<KeyValuePair<string, Type>>();
 
         public RequiredServices()
         {
@@ -28,20 +27,7 @@ namespace CoDIA.Frameworks.DeviceApplicationModules.DeviceApplicationModuleBuild
         /// </summary>
         public void Add(string portAlias, Type serviceType, object server)
         {
-            string key = Key(portAlias, serviceType);
-            if (!_services.ContainsKey(key))
-            {
-                _keys.Add(new KeyValuePair<string, Type>(portAlias, serviceType));
-            }
-            _services[key] = server;
-        }
-
-        /// <summary>
-        /// The bound (alias, service type) pairs.
-        /// </summary>
-        public IList<KeyValuePair<string, Type>> Keys
-        {
-            get { return _keys.AsReadOnly(); }
+            _services[Key(portAlias, serviceType)] = server;
         }
 
         /// <summary>

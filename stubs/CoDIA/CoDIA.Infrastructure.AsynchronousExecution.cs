@@ -35,11 +35,6 @@ namespace CoDIA.Infrastructure.AsynchronousExecution
             _responseParameters = responseParameters;
         }
 
-        public int RequestIdentifier
-        {
-            get { return _requestId; }
-        }
-
         public CoDIAException ResponseCode
         {
             get { return _responseCode; }

@@ -9,11 +9,6 @@ namespace CoDIA.Infrastructure.DesignByContract
     [Serializable]
     public class ContractViolationException : Exception
     {
-        public ContractViolationException(string message)
-            : base(message)
-        {
-        }
-
         public ContractViolationException(string message, Exception innerException)
             : base(message, innerException)
         {

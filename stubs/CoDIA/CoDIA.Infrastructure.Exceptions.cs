@@ -67,11 +67,6 @@ namespace CoDIA.Infrastructure.Exceptions
     [Serializable]
     public class InvalidTranslationDataException : CoDIAException
     {
-        public InvalidTranslationDataException(string message)
-            : base(message)
-        {
-        }
-
         public InvalidTranslationDataException(string message, Exception innerException)
             : base(message, innerException)
         {

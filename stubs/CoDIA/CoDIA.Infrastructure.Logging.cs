@@ -1,54 +1,19 @@
 // Stand-in for the CoDIA framework: CoDIA.Infrastructure.Logging (members the parts call).
 using System;
-using System.Collections.Generic;
 using System.Text;
 
 namespace CoDIA.Infrastructure.Logging
 {
     /// <summary>
-    /// The log. Every line is kept in memory (<see cref="Lines"/>), raised through
-    /// <see cref="LineWritten"/>, written to <see cref="Writer"/> when one is set, and to
+    /// The log. Every line is raised through <see cref="LineWritten"/> and written to
     /// System.Diagnostics.Trace. A line reads "LEVEL [sender] message".
     /// </summary>
     public static class Log
     {
-        private static readonly List<string> _lines = new List<string>();
-        private static readonly object _sync = new object();
-
-        /// <summary>
-        /// Optional output for every line (e.g. Console.Error); null writes nowhere.
-        /// </summary>
-        public static System.IO.TextWriter Writer
-        {
-            get; set;
-        }
-
         /// <summary>
         /// Raised for every line written.
         /// </summary>
         public static event Action<string> LineWritten;
-
-        /// <summary>
-        /// A copy of all lines written so far.
-        /// </summary>
-        public static string[] Lines
-        {
-            get
-            {
-                lock (_sync)
-                {
-                    return _lines.ToArray();
-                }
-            }
-        }
-
-        public static void Clear()
-        {
-            lock (_sync)
-            {
-                _lines.Clear();
-            }
-        }
 
         public static void Trace(object sender, string message, params object[] args)
         {
@@ -106,16 +71,7 @@ namespace CoDIA.Infrastructure.Logging
                 }
             }
             string text = line.ToString();
-            Action<string> handler;
-            lock (_sync)
-            {
-                _lines.Add(text);
-                handler = LineWritten;
-                if (Writer != null)
-                {
-                    Writer.WriteLine(text);
-                }
-            }
+            Action<string> handler = LineWritten;
             System.Diagnostics.Trace.WriteLine(text);
             if (handler != null)
             {
@@ -142,88 +98,33 @@ namespace CoDIA.Infrastructure.Logging
     }
 
     /// <summary>
-    /// Method and communication tracing; writes TRACE lines to <see cref="Log"/> when
-    /// <see cref="Tracer.Enabled"/> is set.
+    /// Method and communication tracing (writes nothing).
     /// </summary>
     public static class LogTrace
     {
-        public static readonly Tracer Method = new Tracer("Method");
-        public static readonly Tracer Communication = new Tracer("Communication");
+        public static readonly Tracer Method = new Tracer();
+        public static readonly Tracer Communication = new Tracer();
     }
 
     /// <summary>
-    /// One trace channel of <see cref="LogTrace"/>.
+    /// One trace channel of <see cref="LogTrace"/>; its calls have no effect.
     /// </summary>
     public class Tracer
     {
-        private readonly string _name;
-
-        public Tracer(string name)
-        {
-            _name = name;
-        }
-
-        /// <summary>
-        /// Off by default, so traces do not fill the log.
-        /// </summary>
-        public bool Enabled
-        {
-            get; set;
-        }
-
         public void Enter(object sender, params object[] args)
         {
-            Trace(sender, "Enter", args);
         }
 
         public void TerminateNormally(object sender, params object[] args)
         {
-            Trace(sender, "TerminateNormally", args);
         }
 
         public void TerminateAbnormal(object sender, params object[] args)
         {
-            Trace(sender, "TerminateAbnormal", args);
         }
 
         public void Call(object sender, string name, params object[] args)
         {
-            if (Enabled)
-            {
-                Log.Trace(sender, _name + " Call " + name, Flatten(args));
-            }
-        }
-
-        private void Trace(object sender, string what, object[] args)
-        {
-            if (Enabled)
-            {
-                Log.Trace(sender, _name + " " + what, Flatten(args));
-            }
-        }
-
-        private static object[] Flatten(object[] args)
-        {
-            if (args == null)
-            {
-                return new object[0];
-            }
-            List<object> flat = new List<object>();
-            foreach (object arg in args)
-            {
-                if (arg is Array && !(arg is byte[]))
-                {
-                    foreach (object item in (Array)arg)
-                    {
-                        flat.Add(item);
-                    }
-                }
-                else
-                {
-                    flat.Add(arg);
-                }
-            }
-            return flat.ToArray();
         }
     }
 }

@@ -22,11 +22,6 @@ namespace CoDIA.Infrastructure.Text.xml.TemplateBasedXmlBuilder
             _items.Add(new KeyValuePair<string, object>(name, value));
         }
 
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
         {
             return _items.GetEnumerator();
@@ -56,22 +51,9 @@ namespace CoDIA.Infrastructure.Text.xml.TemplateBasedXmlBuilder
             _name = qualifiedName;
         }
 
-        public string Name
-        {
-            get { return _name; }
-        }
-
         public XmlFragmentAttributes Attributes
         {
             get { return _attributes; }
-        }
-
-        /// <summary>
-        /// Text content written before the child elements (escaped).
-        /// </summary>
-        public string Text
-        {
-            get; set;
         }
 
         public void AddElement(XmlFragment element)
@@ -96,16 +78,12 @@ namespace CoDIA.Infrastructure.Text.xml.TemplateBasedXmlBuilder
             {
                 sb.Append(' ').Append(attribute.Key).Append("=\"").Append(Escape(ToInvariant(attribute.Value))).Append('"');
             }
-            if (_elements.Count == 0 && string.IsNullOrEmpty(Text))
+            if (_elements.Count == 0)
             {
                 sb.Append("/>");
                 return;
             }
             sb.Append('>');
-            if (!string.IsNullOrEmpty(Text))
-            {
-                sb.Append(Escape(Text));
-            }
             foreach (XmlFragment element in _elements)
             {
                 element.Write(sb);

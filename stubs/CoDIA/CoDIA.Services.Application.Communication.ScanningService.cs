@@ -60,11 +60,6 @@ namespace CoDIA.Services.Application.Communication.ScanningService
             _id = System.Threading.Interlocked.Increment(ref _lastId);
         }
 
-        public int Id
-        {
-            get { return _id; }
-        }
-
         public override string ToString()
         {
             return "ScanningHandle#" + _id;
@@ -86,16 +81,6 @@ namespace CoDIA.Services.Application.Communication.ScanningService
     public class FoundDevicesInformation : IEnumerable<FoundDeviceInformation>
     {
         private readonly List<FoundDeviceInformation> _devices = new List<FoundDeviceInformation>();
-
-        public int Count
-        {
-            get { return _devices.Count; }
-        }
-
-        public FoundDeviceInformation this[int index]
-        {
-            get { return _devices[index]; }
-        }
 
         protected void AddDevice(FoundDeviceInformation device)
         {

@@ -22,16 +22,6 @@ namespace CoDIA.Services.Application.Communication
             _clientReference = clientReference;
         }
 
-        public string ConnectionName
-        {
-            get { return _connectionName; }
-        }
-
-        public int ClientReference
-        {
-            get { return _clientReference; }
-        }
-
         /// <summary>
         /// Adds the fields that make up the identity of the handle. Derived classes add their own
         /// fields and normally call the base.

@@ -43,11 +43,6 @@ namespace CoDIA.Services.Application.DataAccess.BaseSubscriptionService
             _id = Interlocked.Increment(ref _last);
         }
 
-        public int Id
-        {
-            get { return _id; }
-        }
-
         public override string ToString()
         {
             return "Subscription#" + _id;

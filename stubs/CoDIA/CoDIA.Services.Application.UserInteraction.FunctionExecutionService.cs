@@ -70,14 +70,6 @@ namespace CoDIA.Services.Application.UserInteraction.FunctionExecutionService
         }
 
         /// <summary>
-        /// The main port of the documented module.
-        /// </summary>
-        protected MainPortBase Port
-        {
-            get { return _port; }
-        }
-
-        /// <summary>
         /// Data access to the documented parameters (null while there is none).
         /// </summary>
         protected abstract IDataAccessServer DataAccess

@@ -41,11 +41,6 @@ namespace CoDIA.Services.Application.UserInteraction.ProgressInformationService
             _id = System.Threading.Interlocked.Increment(ref _lastId);
         }
 
-        public int Id
-        {
-            get { return _id; }
-        }
-
         public override string ToString()
         {
             return "ProgressInformationHandle#" + _id;

@@ -21,9 +21,6 @@ namespace CoDIA.Services.Extension.Fdt.Application.Communication.FdtCommunicatio
         /// <summary>Parses a transaction response document received from the parent channel.</summary>
         void OnTransactionResponseRequest(int requestId, OnTransactionResponseRequestData parameters);
 
-        /// <summary>Parses an abort document received from the parent channel.</summary>
-        void OnAbortRequest(int requestId, OnAbortRequestData parameters);
-
         /// <summary>Parses a connect request document sent by a child.</summary>
         void ConnectRequestRequest(int requestId, ConnectRequestRequestData parameters);
 
@@ -32,9 +29,6 @@ namespace CoDIA.Services.Extension.Fdt.Application.Communication.FdtCommunicatio
 
         /// <summary>Parses a transaction request document sent by a child.</summary>
         void TransactionRequestRequest(int requestId, TransactionRequestRequestData parameters);
-
-        /// <summary>Parses an abort document sent by a child.</summary>
-        void AbortRequest(int requestId, AbortRequestData parameters);
     }
 
     /// <summary>
@@ -94,13 +88,6 @@ namespace CoDIA.Services.Extension.Fdt.Application.Communication.FdtCommunicatio
 
     public class OnAbortRequestData
     {
-        public OnAbortRequestData(string xmlDocument)
-        {
-            XmlDocument = xmlDocument;
-        }
-
-        /// <summary>The FDT communication XML document.</summary>
-        public string XmlDocument { get; private set; }
     }
 
     public class ConnectRequestRequestData
@@ -138,11 +125,6 @@ namespace CoDIA.Services.Extension.Fdt.Application.Communication.FdtCommunicatio
 
     public class AbortRequestData
     {
-        public AbortRequestData(string xmlDocument)
-        {
-            XmlDocument = xmlDocument;
-        }
-
         /// <summary>The FDT communication XML document.</summary>
         public string XmlDocument { get; private set; }
     }

@@ -49,10 +49,6 @@ namespace CoDIA.Services.Extension.Fdt.Implementation.Data.Extention.Application
     {
         public CommunicationError CommError;
 
-        public FdtTransactionResponse()
-        {
-        }
-
         public FdtTransactionResponse(CommunicationError commError)
         {
             CommError = commError;
@@ -71,13 +67,11 @@ namespace CoDIA.Services.Extension.Fdt.Implementation.Data.Extention.Application
     public class FdtOpenRequestParameters : OpenRequestParameters
     {
         private readonly string _xmlDocument;
-        private readonly Guid _protocolId;
 
         public FdtOpenRequestParameters(string xmlDocument, Guid protocolId)
             : base(string.Empty)
         {
             _xmlDocument = xmlDocument;
-            _protocolId = protocolId;
         }
 
         public string XmlDocument

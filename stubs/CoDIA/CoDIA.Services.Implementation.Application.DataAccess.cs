@@ -75,11 +75,6 @@ namespace CoDIA.Services.Implementation.Application.DataAccess
             get; set;
         }
 
-        public object Root
-        {
-            get { return _root; }
-        }
-
         /// <summary>
         /// The value object at path (null when there is none).
         /// </summary>

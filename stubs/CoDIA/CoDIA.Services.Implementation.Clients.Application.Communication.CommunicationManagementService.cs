@@ -50,17 +50,9 @@ namespace CoDIA.Services.Implementation.Clients.Application.Communication.Commun
 
         public class CloseConnectionResponse : AsyncResult
         {
-            private readonly CloseResponseParameters _responseData;
-
             public CloseConnectionResponse(int requestId, CoDIAException responseCode, CloseResponseParameters responseData)
                 : base(requestId, responseCode, responseData)
             {
-                _responseData = responseData;
-            }
-
-            public CloseResponseParameters ResponseData
-            {
-                get { return _responseData; }
             }
         }
 

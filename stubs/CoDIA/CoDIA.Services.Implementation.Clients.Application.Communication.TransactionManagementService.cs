@@ -20,19 +20,12 @@ namespace CoDIA.Services.Implementation.Clients.Application.Communication.Transa
     {
         public class ExecuteTransactionsResponse : AsyncResult
         {
-            private readonly ConnectionHandle _handle;
             private readonly TransactionResponseBase[] _transactionResponses;
 
             public ExecuteTransactionsResponse(int requestId, CoDIAException responseCode, ConnectionHandle handle, TransactionResponseBase[] transactionResponses)
                 : base(requestId, responseCode, handle, transactionResponses)
             {
-                _handle = handle;
                 _transactionResponses = transactionResponses;
-            }
-
-            public ConnectionHandle Handle
-            {
-                get { return _handle; }
             }
 
             public TransactionResponseBase[] TransactionResponses

@@ -20,12 +20,6 @@ namespace CoDIA.Services.Implementation.Clients.Application.DataAccess.DataAcces
             public ReadResponse(int requestId, CoDIAException result, object[] values)
                 : base(requestId, result, new object[] { values })
             {
-                Values = values;
-            }
-
-            public object[] Values
-            {
-                get; private set;
             }
         }
     }
@@ -37,11 +31,6 @@ namespace CoDIA.Services.Implementation.Clients.Application.DataAccess.DataAcces
     {
         public DataAccessClient()
         {
-        }
-
-        public bool IsDisposed
-        {
-            get; private set;
         }
 
         public void ReadResponse(int requestId, CoDIAException result, object[] values)
@@ -56,7 +45,6 @@ namespace CoDIA.Services.Implementation.Clients.Application.DataAccess.DataAcces
 
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 }

@@ -9,8 +9,7 @@ namespace CoDIA.Services.Implementation.ServiceData.Application.Communication.Sc
     /// </summary>
     public enum eBusProtocol
     {
-        HART_P1,
-        HART_P2
+        HART_P1
     }
 
     /// <summary>

@@ -48,12 +48,10 @@ namespace CoDIA.Services.Implementation.ServiceData.Application.Communication.Tr
         /// </summary>
         public enum eStatusType
         {
-            alreadyDeviceSpecific,
-            notDeviceSpecific
+            alreadyDeviceSpecific
         }
 
         private readonly byte _commandNumber;
-        private readonly eStatusType _statusType;
         private readonly byte _responseCode;
         private readonly byte _deviceStatus;
         private readonly byte[] _communicationData;
@@ -61,7 +59,6 @@ namespace CoDIA.Services.Implementation.ServiceData.Application.Communication.Tr
         public HartTransactionResponse(byte commandNumber, eStatusType statusType, byte responseCode, byte deviceStatus, byte[] communicationData)
         {
             _commandNumber = commandNumber;
-            _statusType = statusType;
             _responseCode = responseCode;
             _deviceStatus = deviceStatus;
             _communicationData = communicationData;
