@@ -24,7 +24,7 @@ namespace FdtFrame
     {
         #region CIP device application (client of CIP2FDTPort)
 
-        [FrameCommand("cip-open", "[node-id]", "a CIP device application registers at CIP2FDTPort and opens a connection: to the adapter's CIP path (mirrored from the bus parameters), or to node-id")]
+        [FrameCommand("cip-open", "[node-id]")]
         private static void CipOpen(Frame frame, string[] args)
         {
             CipApplication application = CipApplication.Of(frame);
@@ -38,7 +38,7 @@ namespace FdtFrame
             });
         }
 
-        [FrameCommand("cip-xchg", "<service> <class> <instance> [data-hex]", "the CIP device application sends one data exchange (e.g. 0x5E 0x35D 2 02) on its connection")]
+        [FrameCommand("cip-xchg", "<service> <class> <instance> [data-hex]")]
         private static void CipExchange(Frame frame, string[] args)
         {
             if (args.Length < 3)
@@ -52,7 +52,7 @@ namespace FdtFrame
             application.Run(server => server.ExecuteTransactionsRequest(application.NextRequestId(), application.Handle, null, new TransactionRequestBase[] { request }));
         }
 
-        [FrameCommand("cip-close", "", "the CIP device application closes its connection and unregisters")]
+        [FrameCommand("cip-close", "")]
         private static void CipClose(Frame frame, string[] args)
         {
             CipApplication application = CipApplication.Of(frame);
@@ -67,14 +67,14 @@ namespace FdtFrame
 
         #region child CIP DTM (client of FDT2CIPPort)
 
-        [FrameCommand("cip-child-connect", "[node-id]", "a child CIP DTM connects through FDT2CIPPort to the gateway (or to node-id); prints the FDT XML it gets back")]
+        [FrameCommand("cip-child-connect", "[node-id]")]
         private static void ChildConnect(Frame frame, string[] args)
         {
             string nodeId = args.Length > 0 ? args[0] : frame.Gateway.Address;
             ChildCipDtm.Of(frame).Connect(nodeId);
         }
 
-        [FrameCommand("cip-child-xchg", "<reference> <service> <class> <instance> [data-hex]", "the child CIP DTM sends a data exchange on its connection; prints the FDT XML it gets back")]
+        [FrameCommand("cip-child-xchg", "<reference> <service> <class> <instance> [data-hex]")]
         private static void ChildExchange(Frame frame, string[] args)
         {
             if (args.Length < 4)
@@ -85,7 +85,7 @@ namespace FdtFrame
             ChildCipDtm.Of(frame).Exchange(args[0], ParseByte(args[1]), ParseUShort(args[2]), ParseUShort(args[3]), args.Length > 4 ? args[4] : string.Empty);
         }
 
-        [FrameCommand("cip-child-disconnect", "<reference>", "the child CIP DTM disconnects; prints the FDT XML it gets back")]
+        [FrameCommand("cip-child-disconnect", "<reference>")]
         private static void ChildDisconnect(Frame frame, string[] args)
         {
             if (args.Length < 1)
@@ -96,7 +96,7 @@ namespace FdtFrame
             ChildCipDtm.Of(frame).Disconnect(args[0]);
         }
 
-        [FrameCommand("cip-scan", "", "the frame scans the gateway's CIP network through FDT2CIPPort; prints the ScanIdentifications XML")]
+        [FrameCommand("cip-scan", "")]
         private static void ChildScan(Frame frame, string[] args)
         {
             ChildCipDtm.Of(frame).Scan();

@@ -9,21 +9,19 @@ using System.Reflection;
 namespace FdtFrame
 {
     /// <summary>
-    /// Marks a frame command: its name, its arguments as the usage line shows them, and what it does.
+    /// Marks a frame command: its name and its arguments as the usage line shows them.
     /// </summary>
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public sealed class FrameCommandAttribute : Attribute
     {
-        public FrameCommandAttribute(string name, string arguments, string help)
+        public FrameCommandAttribute(string name, string arguments)
         {
             Name = name;
             Arguments = arguments;
-            Help = help;
         }
 
         public string Name { get; private set; }
         public string Arguments { get; private set; }
-        public string Help { get; private set; }
     }
 
     public static partial class FrameCommands
@@ -53,11 +51,6 @@ namespace FdtFrame
             .OrderBy(c => c.Definition.Name, StringComparer.Ordinal)
             .ToList();
 
-        public static IList<Command> Table
-        {
-            get { return _table.AsReadOnly(); }
-        }
-
         public static Command Find(string name)
         {
             return _table.FirstOrDefault(c => c.Definition.Name == name);
@@ -74,7 +67,7 @@ namespace FdtFrame
             }
         }
 
-        [FrameCommand("quit", "", "deactivate and dispose the DTM's modules and end the frame")]
+        [FrameCommand("quit", "")]
         private static void Quit(Frame frame, string[] args)
         {
             frame.Stop();

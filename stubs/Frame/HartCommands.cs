@@ -329,8 +329,7 @@ namespace FdtFrame
             return int.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out number) ? "HART_CH" + number.ToString(CultureInfo.InvariantCulture) : text;
         }
 
-        [FrameCommand("hart", "<channel> <command> [data bytes (hex)]",
-            "as a child HART DTM: open a connection on the channel, execute one HART command, print response code, device status and data, close")]
+        [FrameCommand("hart", "<channel> <command> [data bytes (hex)]")]
         private static void Hart(Frame frame, string[] args)
         {
             if (args.Length < 2)
@@ -383,8 +382,7 @@ namespace FdtFrame
             }
         }
 
-        [FrameCommand("scan", "<channel>... [cancel <n>...]",
-            "as a child HART DTM: start a scan of each channel, cancel the n-th of them at once, print progress and each scan's notification")]
+        [FrameCommand("scan", "<channel>... [cancel <n>...]")]
         private static void Scan(Frame frame, string[] args)
         {
             int split = Array.IndexOf(args, "cancel");

@@ -27,7 +27,6 @@ namespace FdtFrame
         public string PortName;
         public string Alias;
         public Type Service;
-        public bool Optional;
         public bool Dynamic;
     }
 
@@ -162,13 +161,11 @@ namespace FdtFrame
         private static IEnumerable<ServiceRequirement> Requirements(AbstractPort port)
         {
             Type type = port.GetType();
-            foreach (RequiredServiceAttribute a in type.GetCustomAttributes<RequiredServiceAttribute>(false))
+            IEnumerable<ServiceRequirementAttribute> attributes = type.GetCustomAttributes<RequiredServiceAttribute>(false)
+                .Concat<ServiceRequirementAttribute>(type.GetCustomAttributes<OptionallyRequiredServiceAttribute>(false));
+            foreach (ServiceRequirementAttribute a in attributes)
             {
                 yield return new ServiceRequirement { Port = port, ModuleType = a.ModuleType, PortName = a.PortName, Alias = a.PortAlias, Service = a.ServiceInterface };
-            }
-            foreach (OptionallyRequiredServiceAttribute a in type.GetCustomAttributes<OptionallyRequiredServiceAttribute>(false))
-            {
-                yield return new ServiceRequirement { Port = port, ModuleType = a.ModuleType, PortName = a.PortName, Alias = a.PortAlias, Service = a.ServiceInterface, Optional = true };
             }
         }
 

@@ -109,14 +109,14 @@ namespace FdtFrame
 
         #region issue 11: bus parameters, mirrors, release ports, DTM information
 
-        [FrameCommand("busparameters", "", "show the bus parameters (read through the adapter's PORT_BUSPARAMETER)")]
+        [FrameCommand("busparameters", "")]
         private static void ShowBusParameters(Frame frame, string[] args)
         {
             BusParameterClient client = new BusParameterClient(frame, BusParameterPaths);
             BusParameterAccess(frame, client).ReadRequest(0, BusParameterPaths);
         }
 
-        [FrameCommand("setbusparameter", "Tag|CIPPath|SerialNumber <value>", "set a bus parameter")]
+        [FrameCommand("setbusparameter", "Tag|CIPPath|SerialNumber <value>")]
         private static void SetBusParameter(Frame frame, string[] args)
         {
             if (args.Length != 2 || !BusParameterPaths.Contains("BusParameters." + args[0]))
@@ -139,14 +139,14 @@ namespace FdtFrame
             BusParameterAccess(frame, client).WriteRequest(0, new[] { path }, new[] { value });
         }
 
-        [FrameCommand("devicetag", "", "show the device model's tag (Parameters.DeviceTag)")]
+        [FrameCommand("devicetag", "")]
         private static void ShowDeviceTag(Frame frame, string[] args)
         {
             StaticMainPort deviceModel = (StaticMainPort)frame.Builder[Frame.DeviceModelModule].MainPort;
             frame.Print("Parameters.DeviceTag = {0}", Text(deviceModel.Tag.Value));
         }
 
-        [FrameCommand("cipaddress", "", "show the CIP adapter's address (CIPAddress.CIPPath, CIPAddress.SerialNumber)")]
+        [FrameCommand("cipaddress", "")]
         private static void ShowCipAddress(Frame frame, string[] args)
         {
             IDataObjectNavigation dataset = (IDataObjectNavigation)frame.Builder[Frame.CIPBasedAdapterModule].ModuleDataset;
@@ -155,7 +155,7 @@ namespace FdtFrame
             frame.Print("CIPAddress.SerialNumber = {0}", Text(((ValueObject)dataset.FindDataObject("CIPAddress.SerialNumber")).VariantValue));
         }
 
-        [FrameCommand("releaseports", "", "ask the FDT parameter adapter to release its ports (the device model's data services)")]
+        [FrameCommand("releaseports", "")]
         private static void ReleasePorts(Frame frame, string[] args)
         {
             DeviceApplicationModule module = frame.Builder[Frame.ParameterAdapterModule];
@@ -177,7 +177,7 @@ namespace FdtFrame
             frame.Print("data services of the device model: {0}", ((FDTParameterAdapter)module.MainPort).HasConnection ? "open" : "released");
         }
 
-        [FrameCommand("dtminfo", "", "show the DTM information strings")]
+        [FrameCommand("dtminfo", "")]
         private static void ShowDtmInformation(Frame frame, string[] args)
         {
             frame.Print("date: {0}", new DateAsString());
@@ -190,39 +190,39 @@ namespace FdtFrame
 
         #region issue 12: FDT parameter requests
 
-        [FrameCommand("getbusinfo", "", "get the FDT bus information")]
+        [FrameCommand("getbusinfo", "")]
         private static void GetBusInformation(Frame frame, string[] args)
         {
             BusParameters(frame).Sequence_GetBusInformationXMLDocument(Reported(frame, "bus information"));
         }
 
-        [FrameCommand("setbusinfo", "<file>", "set the FDT bus information from a BusInformation document")]
+        [FrameCommand("setbusinfo", "<file>")]
         private static void SetBusInformation(Frame frame, string[] args)
         {
             BusParameters(frame).Sequence_SetBusInformationXMLDocument(Reported(frame, "set bus information"), File.ReadAllText(args[0]));
         }
 
-        [FrameCommand("processchannels", "", "list the process channel identifiers")]
+        [FrameCommand("processchannels", "")]
         private static void GetProcessChannels(Frame frame, string[] args)
         {
             BusParameters(frame).Sequence_GetProcessChannelIdentifiers(Reported(frame, "process channels"));
         }
 
-        [FrameCommand("getchannel", "<channel>", "get the channel parameters of a channel (e.g. HART_CH2)")]
+        [FrameCommand("getchannel", "<channel>")]
         private static void GetChannelParameters(Frame frame, string[] args)
         {
             BusParameters(frame).Sequence_GetChannelParameterRequest(Reported(frame, "channel parameters"),
                 frame.Topology.FindChannel(args.FirstOrDefault() ?? string.Empty), new GetRequestParameter());
         }
 
-        [FrameCommand("setchannel", "<channel> <file>", "set the channel parameters of a channel from a channel parameter document")]
+        [FrameCommand("setchannel", "<channel> <file>")]
         private static void SetChannelParameters(Frame frame, string[] args)
         {
             BusParameters(frame).Sequence_SetChannelParameterRequest(Reported(frame, "set channel parameters"),
                 frame.Topology.FindChannel(args[0]), new SetRequestParameter(File.ReadAllText(args[1])));
         }
 
-        [FrameCommand("documentation", "[path ...]", "get the parameter documentation (default: Parameters.DeviceTag)")]
+        [FrameCommand("documentation", "[path ...]")]
         private static void GetDocumentation(Frame frame, string[] args)
         {
             BusParameters(frame).Sequence_GetDocumentation(Reported(frame, "documentation"), args.Length == 0 ? new[] { "Parameters.DeviceTag" } : args);

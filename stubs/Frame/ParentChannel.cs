@@ -37,21 +37,6 @@ namespace FdtFrame
         public IFdtCommunicationTranslationServer Translator { get; set; }
 
         /// <summary>
-        /// Called with each request document and its answer (null: no answer), e.g. to print them.
-        /// </summary>
-        public Action<string, string> Exchanged { get; set; }
-
-        private string Exchange(string requestXml)
-        {
-            string answer = _gateway.HandleFdtXml(requestXml);
-            if (Exchanged != null)
-            {
-                Exchanged(requestXml, answer);
-            }
-            return answer;
-        }
-
-        /// <summary>
         /// Sends one translation request; answer gets the translator's result code and data (a
         /// translator that throws counts as a failed translation).
         /// </summary>
@@ -90,7 +75,7 @@ namespace FdtFrame
                 _dispatcher.Post(() => Client.OpenConnectionResponse(requestId, new CoDIAException("The parent channel takes FDT open parameters only."), null, null));
                 return;
             }
-            string answer = Exchange(fdt.XmlDocument);
+            string answer = _gateway.HandleFdtXml(fdt.XmlDocument);
             Translate(id => Translator.OnConnectResponseRequest(id, new OnConnectResponseRequestData(answer)), (result, data) =>
             {
                 OnConnectResponseResponseData connect = data as OnConnectResponseResponseData;
@@ -122,7 +107,7 @@ namespace FdtFrame
             {
                 int index = i;
                 FdtTransactionRequestParameters fdt = transactions[i] as FdtTransactionRequestParameters;
-                string answer = Exchange(fdt == null ? null : fdt.XmlDocument);
+                string answer = _gateway.HandleFdtXml(fdt == null ? null : fdt.XmlDocument);
                 Translate(id => Translator.OnTransactionResponseRequest(id, new OnTransactionResponseRequestData(answer)), (result, data) =>
                 {
                     OnTransactionResponseResponseData transaction = data as OnTransactionResponseResponseData;
@@ -152,7 +137,7 @@ namespace FdtFrame
                 _dispatcher.Post(() => Client.CloseConnectionResponse(requestId, CoDIAException.Success, new CloseResponseParameters()));
                 return;
             }
-            string answer = Exchange(fdt.XmlDocument);
+            string answer = _gateway.HandleFdtXml(fdt.XmlDocument);
             Translate(id => Translator.OnDisconnectResponseRequest(id, new OnDisconnectResponseRequestData(answer)), (result, data) =>
             {
                 OnDisconnectResponseResponseData disconnect = data as OnDisconnectResponseResponseData;
@@ -166,7 +151,7 @@ namespace FdtFrame
             FdtAbortRequestParameters fdt = parameters as FdtAbortRequestParameters;
             if (fdt != null)
             {
-                Exchange(fdt.XmlDocument);
+                _gateway.HandleFdtXml(fdt.XmlDocument);
             }
             _dispatcher.Post(() => Client.AbortConnectionResponse(requestId, CoDIAException.Success, new AbortResponseParameters()));
         }

@@ -125,8 +125,7 @@ namespace FdtFrame
             frame.Print("child {0} on {1}: {2}", child.Name, child.Channel.Identifier, child.ParameterDocument);
         }
 
-        [FrameCommand("child-add", "<channel> <child> [slave-address|nobus]",
-            "validate, then add a child DTM on a gateway channel (its FDT document has the slave address, default 1, or no BusInformation)")]
+        [FrameCommand("child-add", "<channel> <child> [slave-address|nobus]")]
         private static void ChildAdd(Frame frame, string[] args)
         {
             if (args.Length < 2 || args.Length > 3)
@@ -150,7 +149,7 @@ namespace FdtFrame
             PrintChild(frame, child);
         }
 
-        [FrameCommand("child-remove", "<channel> <child>", "validate, then remove a child DTM from a gateway channel")]
+        [FrameCommand("child-remove", "<channel> <child>")]
         private static void ChildRemove(Frame frame, string[] args)
         {
             if (args.Length != 2)
@@ -178,7 +177,7 @@ namespace FdtFrame
             PrintChild(frame, child);
         }
 
-        [FrameCommand("children-addresses", "<channel> <address list>", "hand the children's address list of a gateway channel to the DTM")]
+        [FrameCommand("children-addresses", "<channel> <address list>")]
         private static void ChildrenAddresses(Frame frame, string[] args)
         {
             if (args.Length < 2)
