@@ -363,15 +363,6 @@ namespace FdtFrame
             {
                 frame.Print("hart {0} command {1}: response code {2}, device status 0x{3:X2}, data {4}", channel, response.CommandNumber,
                     response.ResponseCode, response.DeviceStatus, FrameHartChild.Hex(response.CommunicationData));
-                byte[] reply = response.CommunicationData ?? new byte[0];
-                if (response.ResponseCode == 0 && response.CommandNumber == 0 && reply.Length >= 12)
-                {
-                    frame.Print("  identity: manufacturer 0x{0:X2}, device type 0x{1:X2}, device id 0x{2:X2}{3:X2}{4:X2}", reply[1], reply[2], reply[9], reply[10], reply[11]);
-                }
-                else if (response.ResponseCode == 0 && response.CommandNumber == 13 && reply.Length >= 6)
-                {
-                    frame.Print("  tag: \"{0}\"", UnpackAscii(reply.Take(6).ToArray()));
-                }
             }
 
             if (!child.IsAborted(opened.Handle))
@@ -398,24 +389,6 @@ namespace FdtFrame
             {
                 child.CancelRequest(scans[int.Parse(n, NumberStyles.None, CultureInfo.InvariantCulture) - 1]);
             }
-        }
-
-        /// <summary>
-        /// HART packed ASCII (3 bytes, 4 characters).
-        /// </summary>
-        private static string UnpackAscii(byte[] packed)
-        {
-            char[] text = new char[packed.Length / 3 * 4];
-            for (int i = 0; i + 2 < packed.Length; i += 3)
-            {
-                int bits = (packed[i] << 16) | (packed[i + 1] << 8) | packed[i + 2];
-                for (int j = 0; j < 4; j++)
-                {
-                    int c = (bits >> (18 - 6 * j)) & 0x3F;
-                    text[i / 3 * 4 + j] = (char)(c < 0x20 ? c + 0x40 : c);
-                }
-            }
-            return new string(text);
         }
     }
 }

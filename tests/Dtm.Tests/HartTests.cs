@@ -47,8 +47,8 @@ namespace Dtm.Tests
                 frame.Execute("hart 2 0");
                 string text = output.ToString();
                 Assert.Contains("child DTM: registered: Success", text);
-                Assert.Contains("hart HART_CH2 command 0: response code 0, device status 0x00, data FE 26 06", text);
-                Assert.Contains("identity: manufacturer 0x26, device type 0x06, device id 0x123456", text);
+                // manufacturer 0x26, device type 0x06, device id 0x123456 (bytes 1, 2 and 9..11)
+                Assert.Contains("hart HART_CH2 command 0: response code 0, device status 0x00, data FE 26 06 05 06 01 01 08 00 12 34 56 05 04 00 00 00" + Environment.NewLine, text);
                 Assert.Contains("hart HART_CH2: closed: Success", text);
                 Assert.DoesNotContain(Environment.NewLine + "error:", text);
             });
