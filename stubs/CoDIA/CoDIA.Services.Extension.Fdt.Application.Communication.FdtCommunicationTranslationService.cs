@@ -21,9 +21,6 @@ namespace CoDIA.Services.Extension.Fdt.Application.Communication.FdtCommunicatio
         /// <summary>Parses a transaction response document received from the parent channel.</summary>
         void OnTransactionResponseRequest(int requestId, OnTransactionResponseRequestData parameters);
 
-        /// <summary>Parses an abort document received from the parent channel.</summary>
-        void OnAbortRequest(int requestId, OnAbortRequestData parameters);
-
         /// <summary>Parses a connect request document sent by a child.</summary>
         void ConnectRequestRequest(int requestId, ConnectRequestRequestData parameters);
 
@@ -94,13 +91,6 @@ namespace CoDIA.Services.Extension.Fdt.Application.Communication.FdtCommunicatio
 
     public class OnAbortRequestData
     {
-        public OnAbortRequestData(string xmlDocument)
-        {
-            XmlDocument = xmlDocument;
-        }
-
-        /// <summary>The FDT communication XML document.</summary>
-        public string XmlDocument { get; private set; }
     }
 
     public class ConnectRequestRequestData
