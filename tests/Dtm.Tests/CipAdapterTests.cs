@@ -135,6 +135,8 @@ namespace Dtm.Tests
 
             Assert.Contains("<Abort communicationReference=\"" + reference + "\" />", abort);
             Assert.Contains("child: abort response (Success)", abort);
+            // the adapter itself refuses it: the abort dropped the reference
+            Assert.Contains("ExecuteTransactionsRequest: connection '" + reference + "' is not open.", exchange);
             Assert.Contains("child: transaction response (InvalidConnectionHandleException: Invalid connection handle.)\n", exchange);
             Assert.Contains("<fdt:CommunicationError communicationError=\"Other\" errorCode=\"01\" />", exchange);
             Assert.DoesNotContain("DataExchangeResponse", exchange);
