@@ -362,9 +362,7 @@ namespace FdtFrame
             TransactionRequestResponseData data = Translate<TransactionRequestResponseData>(xml, (t, id) => t.TransactionRequestRequest(id, new TransactionRequestRequestData(xml)));
             if (data != null)
             {
-                ConnectionHandle handle;
-                _connections.TryGetValue(data.CommunicationReference ?? string.Empty, out handle);
-                Server.ExecuteTransactionsRequest(++_lastRequestId, handle, null, new TransactionRequestBase[] { data.TransactionRequest });
+                Server.ExecuteTransactionsRequest(++_lastRequestId, HandleOf(data.CommunicationReference), null, new TransactionRequestBase[] { data.TransactionRequest });
             }
         }
 
@@ -375,9 +373,7 @@ namespace FdtFrame
             DisconnectRequestResponseData data = Translate<DisconnectRequestResponseData>(xml, (t, id) => t.DisconnectRequestRequest(id, new DisconnectRequestRequestData(xml)));
             if (data != null)
             {
-                ConnectionHandle handle;
-                _connections.TryGetValue(data.CommunicationReference ?? string.Empty, out handle);
-                Server.CloseConnectionRequest(++_lastRequestId, handle, data.RequestParameters);
+                Server.CloseConnectionRequest(++_lastRequestId, HandleOf(data.CommunicationReference), data.RequestParameters);
             }
         }
 
@@ -388,10 +384,18 @@ namespace FdtFrame
             AbortResponseData data = Translate<AbortResponseData>(xml, (t, id) => t.AbortRequest(id, new AbortRequestData(xml)));
             if (data != null)
             {
-                ConnectionHandle handle;
-                _connections.TryGetValue(data.CommunicationReference ?? string.Empty, out handle);
-                Server.AbortConnectionRequest(++_lastRequestId, handle, data.RequestParameters);
+                Server.AbortConnectionRequest(++_lastRequestId, HandleOf(data.CommunicationReference), data.RequestParameters);
             }
+        }
+
+        /// <summary>
+        /// The connection handle the frame keeps for the communication reference, or null.
+        /// </summary>
+        private ConnectionHandle HandleOf(string communicationReference)
+        {
+            ConnectionHandle handle;
+            _connections.TryGetValue(communicationReference ?? string.Empty, out handle);
+            return handle;
         }
 
         public void Scan()
