@@ -129,19 +129,65 @@ namespace FdtFrame
     }
 
     /// <summary>
+    /// What the frame's two clients of part 002's ports share: a printing prefix, the closing and
+    /// aborted notifications they print, and the state notifications they ignore.
+    /// </summary>
+    public abstract class FrameTransactionClient
+    {
+        protected readonly Frame _frame;
+        private readonly string _prefix;
+
+        protected FrameTransactionClient(Frame frame, string prefix)
+        {
+            _frame = frame;
+            _prefix = prefix;
+        }
+
+        protected void Print(string format, params object[] args)
+        {
+            _frame.Print(_prefix + format, args);
+        }
+
+        public void ConnectionClosingNotification(ConnectionHandle handle)
+        {
+            Print("connection closing {0}", handle);
+        }
+
+        public void ConnectionAbortedNotification(ConnectionHandle handle, AbortResponseParameters parameters)
+        {
+            Print("connection aborted {0}", handle);
+        }
+
+        public void CommunicationEnabledNotification()
+        {
+        }
+
+        public void CommunicationDisabledNotification()
+        {
+        }
+
+        public void ProtectedStateChangedNotification(ConnectionHandle handle, bool newState)
+        {
+        }
+
+        public void LockStateChangedNotification(ConnectionHandle handle, bool newLockState)
+        {
+        }
+    }
+
+    /// <summary>
     /// A CIP device application of the DTM: a client of CIP2FDTPort that prints what comes back. The
     /// port serves one client, the device model; each command borrows the port and hands it back to the
     /// device model when the DTM is idle again.
     /// </summary>
-    public class CipApplication : ITransactionManagementClient
+    public class CipApplication : FrameTransactionClient, ITransactionManagementClient
     {
         private static readonly ConditionalWeakTable<Frame, CipApplication> _applications = new ConditionalWeakTable<Frame, CipApplication>();
-        private readonly Frame _frame;
         private int _lastRequestId;
 
         private CipApplication(Frame frame)
+            : base(frame, "cip application: ")
         {
-            _frame = frame;
         }
 
         public static CipApplication Of(Frame frame)
@@ -173,11 +219,6 @@ namespace FdtFrame
                 object deviceModel = _frame.Builder[Frame.DeviceModelModule].MainPort.GetServiceClient("Communication", typeof(ITransactionManagementServer));
                 _frame.ConnectToPort(Frame.CIPBasedAdapterModule, "PORT_TOFDT", typeof(ITransactionManagementServer), deviceModel);
             }
-        }
-
-        private void Print(string format, params object[] args)
-        {
-            _frame.Print("cip application: " + format, args);
         }
 
         public void RegisterResponse(int requestId, CoDIAException result)
@@ -241,32 +282,6 @@ namespace FdtFrame
         {
             Print("unlock response {0}: {1}", requestId, result);
         }
-
-        public void ConnectionClosingNotification(ConnectionHandle handle)
-        {
-            Print("connection closing {0}", handle);
-        }
-
-        public void ConnectionAbortedNotification(ConnectionHandle handle, AbortResponseParameters parameters)
-        {
-            Print("connection aborted {0}", handle);
-        }
-
-        public void CommunicationEnabledNotification()
-        {
-        }
-
-        public void CommunicationDisabledNotification()
-        {
-        }
-
-        public void ProtectedStateChangedNotification(ConnectionHandle handle, bool newState)
-        {
-        }
-
-        public void LockStateChangedNotification(ConnectionHandle handle, bool newLockState)
-        {
-        }
     }
 
     /// <summary>
@@ -275,29 +290,23 @@ namespace FdtFrame
     /// FDT XML that comes back is what the child gets, and is printed. The frame remembers the
     /// connection handle of each communication reference it handed to the child.
     /// </summary>
-    public class ChildCipDtm : ITransactionManagementClient, IScanningClient, IFdtCommunicationTranslationClient
+    public class ChildCipDtm : FrameTransactionClient, ITransactionManagementClient, IScanningClient, IFdtCommunicationTranslationClient
     {
         private const string Namespaces = "xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"\n     xmlns:cip=\"x-schema:DTMCIPDataTypeSchema.xml\"\n     xmlns=\"x-schema:FDTCIPCommunicationSchema.xml\"";
         private static readonly ConditionalWeakTable<Frame, ChildCipDtm> _children = new ConditionalWeakTable<Frame, ChildCipDtm>();
-        private readonly Frame _frame;
         private readonly Dictionary<string, ConnectionHandle> _connections = new Dictionary<string, ConnectionHandle>();
         private int _lastRequestId;
         private object _translated;
         private CoDIAException _translationResult;
 
         private ChildCipDtm(Frame frame)
+            : base(frame, "child: ")
         {
-            _frame = frame;
         }
 
         public static ChildCipDtm Of(Frame frame)
         {
             return _children.GetValue(frame, f => new ChildCipDtm(f));
-        }
-
-        private void Print(string format, params object[] args)
-        {
-            _frame.Print("child: " + format, args);
         }
 
         private ITransactionManagementServer Server
@@ -470,32 +479,6 @@ namespace FdtFrame
         }
 
         public void UnlockConnectionResponse(int requestId, CoDIAException result, ConnectionHandle handle)
-        {
-        }
-
-        public void ConnectionClosingNotification(ConnectionHandle handle)
-        {
-            Print("connection closing {0}", handle);
-        }
-
-        public void ConnectionAbortedNotification(ConnectionHandle handle, AbortResponseParameters parameters)
-        {
-            Print("connection aborted {0}", handle);
-        }
-
-        public void CommunicationEnabledNotification()
-        {
-        }
-
-        public void CommunicationDisabledNotification()
-        {
-        }
-
-        public void ProtectedStateChangedNotification(ConnectionHandle handle, bool newState)
-        {
-        }
-
-        public void LockStateChangedNotification(ConnectionHandle handle, bool newLockState)
         {
         }
 
