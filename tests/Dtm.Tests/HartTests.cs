@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using CoDIA.Services.Application.Communication.CommunicationManagementService;
 using CoDIA.Services.Application.Communication.TransactionManagementService;
 using FdtFrame;
 using Xunit;
@@ -119,6 +120,23 @@ namespace Dtm.Tests
                 frame.RunUntilIdle();
                 Assert.NotNull(child.Answer(later));
                 Assert.True(child.Answer(later).Result.IsSuccess(), output.ToString());
+            });
+        }
+
+        [Fact]
+        public void OpenWithTheNameAndReferenceOfAnOpenConnectionIsRefused()
+        {
+            Run((frame, output) =>
+            {
+                FrameHartChild child = FrameHartChild.Of(frame);
+                int first = child.NextId(), second = child.NextId();
+                child.Server.OpenConnectionRequest(first, 7, "HART_CH2-twice", new OpenRequestParameters("HART_CH2"));
+                frame.RunUntilIdle();
+                Assert.True(child.Answer(first).Result.IsSuccess(), output.ToString());
+                child.Server.OpenConnectionRequest(second, 7, "HART_CH2-twice", new OpenRequestParameters("HART_CH2"));
+                frame.RunUntilIdle();
+                Assert.NotNull(child.Answer(second));
+                Assert.IsType<InvalidConnectionHandleException>(child.Answer(second).Result);
             });
         }
 

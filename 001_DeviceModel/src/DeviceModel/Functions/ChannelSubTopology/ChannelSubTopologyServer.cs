@@ -228,10 +228,10 @@ namespace DeviceModel.Functions.ChannelSubTopology
             bool limitReached = position == 2;
             if (position < 2)
             {
-                // The check holds only when the channel has an entry, a limit is set (0 or more),
-                // and the count has reached it. For example, a limit of 3 with 3 children counted
-                // refuses the request, while 2 children counted allows it.
-                limitReached = this.ChildDtmsPerChannel.ContainsKey(dtmChannel.ChannelPath) && this.AllowedChildDTMsPerChannel >= 0 && this.ChildDtmsPerChannel[dtmChannel.ChannelPath] >= this.AllowedChildDTMsPerChannel;
+                // The check holds when a limit is set (0 or more) and the count has reached it; a
+                // channel without an entry counts 0. For example, a limit of 3 with 3 children
+                // counted refuses the request, while 2 children counted allows it.
+                limitReached = this.AllowedChildDTMsPerChannel >= 0 && (this.ChildDtmsPerChannel.ContainsKey(dtmChannel.ChannelPath) ? this.ChildDtmsPerChannel[dtmChannel.ChannelPath] : 0) >= this.AllowedChildDTMsPerChannel;
                 if (limitReached)
                 {
                     // The user is told why the add is refused before the CannotAddDtmException is

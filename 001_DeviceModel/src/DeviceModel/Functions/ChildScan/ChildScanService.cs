@@ -719,6 +719,10 @@ namespace DeviceModel.Functions.ChildScan
             // send out the result
             _scanningClient.ScanFinishedNotification(responseResult, scanningHandle, foundDeviceInformation);
 
+            // The finished scan's handle leaves the active list, so a late cancel no longer finds
+            // it.
+            _activeScanningHandle.Remove(scanningHandle);
+
             // Removed after the notification so no new scan can become the running one before this
             // one has reported.
             _communicationScanPendingRequestQueue.Remove(context.RequestIdentifier);

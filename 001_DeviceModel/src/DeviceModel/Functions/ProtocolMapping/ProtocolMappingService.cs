@@ -421,17 +421,24 @@ namespace DeviceModel.Functions.ProtocolMapping
 
                     // build handle
                     connectionHandle = new ConnectionHandle(connectionName, clientReference);
-                    // The parent handle current at this moment is captured in the child
-                    // connection. If the parent is later re-established, existing children keep
-                    // the old handle.
-                    childConnection = new ChildConnection(parameters.ChannelIdentifier, this._parentConnectionHandle, connectionHandle, _moduleName, retryBehaviorConfiguration, _messagingServer, _applicationServer, _parentServer, _childClient, new TriggerActivationLoop(TriggerActivationLoop));
-                    // Dictionary.Add throws when a connection with an equal handle, built from
-                    // connectionName and clientReference, is already open.
-                    this._openConnections.Add(connectionHandle, childConnection);
-                    Log.Trace(this, String.Format("Connection opened:\n{0}\nUpdated number of connections: {1}", connectionHandle.ToString(), this._openConnections.Count()));
-                    // create open response parameters
-                    openResponseParameters = new HartOpenResponseParameters();
-
+                    // A connection with an equal handle, built from connectionName and
+                    // clientReference, is already open: the open is refused.
+                    if (this._openConnections.ContainsKey(connectionHandle))
+                    {
+                        returnValue = new CoDIA.Services.Application.Communication.CommunicationManagementService.InvalidConnectionHandleException();
+                        connectionHandle = null;
+                    }
+                    else
+                    {
+                        // The parent handle current at this moment is captured in the child
+                        // connection. If the parent is later re-established, existing children keep
+                        // the old handle.
+                        childConnection = new ChildConnection(parameters.ChannelIdentifier, this._parentConnectionHandle, connectionHandle, _moduleName, retryBehaviorConfiguration, _messagingServer, _applicationServer, _parentServer, _childClient, new TriggerActivationLoop(TriggerActivationLoop));
+                        this._openConnections.Add(connectionHandle, childConnection);
+                        Log.Trace(this, String.Format("Connection opened:\n{0}\nUpdated number of connections: {1}", connectionHandle.ToString(), this._openConnections.Count()));
+                        // create open response parameters
+                        openResponseParameters = new HartOpenResponseParameters();
+                    }
                 }
                 else
                 {

@@ -76,7 +76,7 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
                     {
                         hartResponseCode = responsedata[offset++];
                     }
-                    if (length > 2)
+                    if (length > 1)
                     {
                         hartDeviceStatus = responsedata[offset++];
                     }
