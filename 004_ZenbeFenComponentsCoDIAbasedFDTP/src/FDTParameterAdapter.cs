@@ -456,10 +456,13 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
 
                 if (position == 1)
                 {
-                    // After waking, the waiter resets the state itself. This lets any number of
-                    // waiters each pass the Closed check below.
-                    _WaitClosing = null;
-                    this._DynamicRequiredServicesConnected = eDynamicServicesState.Closed;
+                    // The first waiter to wake clears the event and resets the state, then opens
+                    // below; later waiters of the same event find Opening or Opened and share it.
+                    if (_WaitClosing != null)
+                    {
+                        _WaitClosing = null;
+                        this._DynamicRequiredServicesConnected = eDynamicServicesState.Closed;
+                    }
                 }
 
                 // Only Closed triggers a request. Opening and Opened return without a second

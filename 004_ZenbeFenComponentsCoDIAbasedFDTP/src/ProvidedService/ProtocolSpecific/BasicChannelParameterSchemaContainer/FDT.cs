@@ -169,10 +169,11 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
             if (_SchemaCollection == null)
             {
                 _SchemaCollection = new XmlSchemaCollection();
-                // Only the data types schema is loaded; the channel parameter schema itself is not
-                // added.
+                // The data types schema and the channel parameter schema of the root namespace.
                 _SchemaCollection.Add(fdt,
                     Path.Combine(schemaDir, SchemaFileNames.fdtDataTypesSchema));
+                _SchemaCollection.Add(Default,
+                    Path.Combine(schemaDir, SchemaFileNames.FDTBasicChannelParameterSchema));
             }
             return _SchemaCollection;
         }

@@ -243,9 +243,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
         {
         	this.memberPosition = memberPosition;
         	this.memberSize = memberSize;
-        	// The constructors set the field directly, so Selector stays at its default
-        	// AssemblyMemberReference whatever kind is passed in.
-        	_OneField = AssemblyMemberReference;
+        	OneField = AssemblyMemberReference;
         }
 
         public AssemblyMember(
@@ -255,7 +253,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
         {
         	this.memberPosition = memberPosition;
         	this.memberSize = memberSize;
-        	_OneField = ChannelReference;
+        	OneField = ChannelReference;
         }
 
         public AssemblyMember(
@@ -265,7 +263,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
         {
         	this.memberPosition = memberPosition;
         	this.memberSize = memberSize;
-        	_OneField = CIPObjectAddress;
+        	OneField = CIPObjectAddress;
         }
 
         public AssemblyMember(
@@ -275,7 +273,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
         {
         	this.memberPosition = memberPosition;
         	this.memberSize = memberSize;
-        	_OneField = Constant;
+        	OneField = Constant;
         }
     }
 
