@@ -39,6 +39,11 @@ namespace ZenbeFen.Frameworks.GenericUI.Presentation.DxControls.Controls {
 				else {
 					Log.Error(this, "Could not detach observers for ID " + _menuItem.ItemID);
 				}
+
+				IEddImage imageEntity = GetImageEntityFromMenu(_menuItem);
+				if (imageEntity != null) {
+					imageEntity.ImagePathChanged -= OnImagePathChanged;
+				}
 			}
 
 			_menuItem = null;
@@ -61,11 +66,11 @@ namespace ZenbeFen.Frameworks.GenericUI.Presentation.DxControls.Controls {
 		}
 
 		void OnHelpChanged(object sender, EventArgs e) {
-			Tooltip = ((_menuItem.Entity) as IEddMenu).Help;
+			Tooltip = ((_menuItem.Entity) as IEddMenu)?.Help;
 		}
 
 		void OnLabelChanged(object sender, EventArgs e) {
-			this.Text = ((_menuItem.Entity) as IEddMenu).Label;
+			this.Text = ((_menuItem.Entity) as IEddMenu)?.Label;
 		}
 
 		void OnMenuItemsChanged(object sender, EventArgs e) {

@@ -46,6 +46,23 @@ namespace GenericUI.Tests
             }
         }
 
+        [Fact]
+        public void ButtonOfAnItemThatIsNoMenuIsLogged()
+        {
+            var lines = new List<string>();
+            Log.LineWritten += lines.Add;
+            try
+            {
+                var button = new GuiBarDDMenuButtonItem(new FakeMenuItem(new FakeImage("logo", null), null));
+                Assert.Contains(lines, l => l.StartsWith("ERROR") && l.Contains("Could not attach observers for ID logo_item"));
+                Assert.Null(button.Image);
+            }
+            finally
+            {
+                Log.LineWritten -= lines.Add;
+            }
+        }
+
         // U2: a click sends the toolbar action to the module; the button stays disabled until the command finishes.
         [Fact]
         public void ClickSendsTheToolbarActionAndDisablesTheButtonUntilFinished()
