@@ -91,7 +91,7 @@ namespace ZenbeFen.Frameworks.GenericUI.Presentation.DxControls.Controls {
 			// follows, so the path never starts with a backslash.
 			do {
 				currentMenu = currentMenu.Insert(0, guiDtmDisplayAreaGetCurrentMenuMessage.CurrentMenu.Entity.EntityName);
-				guiDtmDisplayAreaGetCurrentMenuMessage.CurrentMenu = guiDtmDisplayAreaGetCurrentMenuMessage.CurrentMenu.ParentItem as IEddManagedMenuItem;
+				guiDtmDisplayAreaGetCurrentMenuMessage.CurrentMenu = guiDtmDisplayAreaGetCurrentMenuMessage.CurrentMenu.ParentItem;
 				if (guiDtmDisplayAreaGetCurrentMenuMessage.CurrentMenu != null) {
 					currentMenu = currentMenu.Insert(0, @"\");
 				}
