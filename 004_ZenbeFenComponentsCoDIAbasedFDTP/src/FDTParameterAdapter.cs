@@ -199,12 +199,12 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter
             }
 
             // Transfer GlobalDataset to the actual Dataset
-            BasicDataObjectContainerBase fifrompase = this._ProtocolSpecific.GetDatasetContainer();
+            BasicDataObjectContainerBase fromContainer = this._ProtocolSpecific.GetDatasetContainer();
             IBasicDataObjectToplevelTreenode toTreenode = (this.ModuleDataset as FDTParameterStore).DataObjectContainer.ToplevelTreenode;
             // Decorating is turned on only while the protocol's dataset subtree is attached to the
             // module dataset, and turned off straight after.
             toTreenode.Decorating = true;
-            toTreenode.AddSubnode(fifrompase.Treenode);
+            toTreenode.AddSubnode(fromContainer.Treenode);
             toTreenode.Decorating = false;
 
             // A module release-ports request is answered asynchronously by the release sequence
