@@ -146,10 +146,10 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 					// Deserialize the UserDefinedBus part -> CIP -> CIPPath
 					XmlSerializer serializer = new XmlSerializer(typeof(CIPNodeID), "");
 					String cipNodeIDNodeOuterXml = cipNodeIDNode.OuterXml;
-					CIPNodeID cipPath = Deserialize(serializer, cipNodeIDNodeOuterXml) as CIPNodeID;
+					CIPNodeID cipNodeID = Deserialize(serializer, cipNodeIDNodeOuterXml) as CIPNodeID;
 					// If deserialization fails, Deserialize signals a DbC failure, and the value
 					// here may be null, which is wrapped in a new CIPPath.
-					_datasetContainer.CIPPath.Value = new CIPPath(cipPath);
+					_datasetContainer.CIPPath.Value = new CIPPath(cipNodeID);
 				}
 				else
 				{
@@ -186,11 +186,11 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 			// Device type is the leading digits before the first hyphen in the type ID, e.g.
 			// "12-345" gives 12; with no hyphen, or when the default ".*" is used, the match fails
 			// and device type is 0.
-			Match m = Regex.Match(typeIDAttribute, @"(?<DeviceType>^\d+)-.+", RegexOptions.ExplicitCapture);
+			Match deviceTypeMatch = Regex.Match(typeIDAttribute, @"(?<DeviceType>^\d+)-.+", RegexOptions.ExplicitCapture);
 			String deviceTypeString;
-			if (m.Success)
+			if (deviceTypeMatch.Success)
 			{
-				deviceTypeString = m.Groups["DeviceType"].Value;
+				deviceTypeString = deviceTypeMatch.Groups["DeviceType"].Value;
 				ParseAttributeValue (deviceTypeString, out deviceType);
 			}
 			else
@@ -202,11 +202,11 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 			// Product code is the trailing digits after the last hyphen, e.g. "12-345" gives 345;
 			// a value above 65535 matches here but fails the ushort parse, which logs and leaves
 			// 0.
-			Match m2 = Regex.Match(typeIDAttribute, @"^.+-(?<ProductCode>\d+$)", RegexOptions.ExplicitCapture);
+			Match productCodeMatch = Regex.Match(typeIDAttribute, @"^.+-(?<ProductCode>\d+$)", RegexOptions.ExplicitCapture);
 			String productCodeString;
-			if (m2.Success)
+			if (productCodeMatch.Success)
 			{
-				productCodeString = m2.Groups["ProductCode"].Value;
+				productCodeString = productCodeMatch.Groups["ProductCode"].Value;
 				ParseAttributeValue (productCodeString, out productCode);
 			}
 			else
@@ -217,12 +217,12 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 			byte majorRevision;
 			// Major revision is the leading digits before a dot or a backslash-escaped dot, e.g.
 			// "2.7" gives 2; a value above 255 fails the byte parse, which logs and leaves 0.
-			Match m3 = Regex.Match(hardwareRevisionAttribute, @"(?<Major>^\d+)(\\\.|\.).+", RegexOptions.None);
+			Match majorRevisionMatch = Regex.Match(hardwareRevisionAttribute, @"(?<Major>^\d+)(\\\.|\.).+", RegexOptions.None);
 
 			String majorRevisionString;
-			if (m3.Success)
+			if (majorRevisionMatch.Success)
 			{
-				majorRevisionString = m3.Groups["Major"].Value;
+				majorRevisionString = majorRevisionMatch.Groups["Major"].Value;
 				ParseAttributeValue (majorRevisionString, out majorRevision);
 			}
 			else
@@ -233,10 +233,10 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 			byte minorRevision;
 			// Minor revision is the trailing digits after the last dot, e.g. "2.7" gives 7; "2\.7"
 			// also gives 7 because the backslash stays in the greedy prefix.
-			Match m4 = Regex.Match(hardwareRevisionAttribute, @".+\.(?<Minor>\d+$)", RegexOptions.None);
-			if (m4.Success)
+			Match minorRevisionMatch = Regex.Match(hardwareRevisionAttribute, @".+\.(?<Minor>\d+$)", RegexOptions.None);
+			if (minorRevisionMatch.Success)
 			{
-				String minorRevisionString = m4.Groups["Minor"].Value;
+				String minorRevisionString = minorRevisionMatch.Groups["Minor"].Value;
 				ParseAttributeValue (minorRevisionString, out minorRevision);
 			}
 			else
@@ -489,7 +489,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 			context.ExecutionState = SequenceContext.SequenceExecutionState.IS_FINISHED;
 		}
 
-		private CoDIAException SetChannelParameter_BasicChannelParameterSchema(String XmlDocument)
+		private CoDIAException SetChannelParameter_BasicChannelParameterSchema(String xmlDocument)
 		{
 			// A deserialize exception and a null result are both reported as an invalid document.
 			Mapper mapper = new Mapper(true);
@@ -498,7 +498,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 
 			try
 			{
-				fdtInfo = mapper.Deserialize(XmlDocument);
+				fdtInfo = mapper.Deserialize(xmlDocument);
 			}
 			catch (Exception)
 			{
