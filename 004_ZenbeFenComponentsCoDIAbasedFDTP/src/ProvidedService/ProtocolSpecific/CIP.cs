@@ -305,8 +305,7 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 		private string GetAttributeValue(string attributeName)
 		{
 			Object valueObject = _moduleAttributes[attributeName];
-			string valueString = valueObject != null ? valueObject.ToString() : null;
-			return valueString;
+			return valueObject != null ? valueObject.ToString() : null;
 		}
 
 		/// <summary>
@@ -365,20 +364,17 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
 		/// </summary>
 		public XmlFragment GetPossibleConnections()
 		{
-			XmlFragment possibleConnections = new XmlFragment ("cippar:PossibleConnections");
-			return possibleConnections;
+			return new XmlFragment ("cippar:PossibleConnections");
 		}
 
 		public XmlFragment GetAssemblies()
 		{
-			XmlFragment assemblies = new XmlFragment ("cippar:AssemblyMemberDefinitions");
-			return assemblies;
+			return new XmlFragment ("cippar:AssemblyMemberDefinitions");
 		}
 
 		public XmlFragment GetCurrentConnections()
 		{
-			XmlFragment currentConnections = new XmlFragment ("cippar:CurrentConnections");
-			return currentConnections;
+			return new XmlFragment ("cippar:CurrentConnections");
 		}
 
 		//***************************************************************************
