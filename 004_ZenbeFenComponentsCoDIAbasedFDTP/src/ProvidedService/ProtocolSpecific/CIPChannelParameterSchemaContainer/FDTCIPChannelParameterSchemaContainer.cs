@@ -202,10 +202,10 @@ namespace ZenbeFen.Components.CoDIAbased.FDTParameterAdapter.ProvidedService.Pro
             set {
                 _OneField = value;
                 // synchronize switch
-                string s = value.GetType().Name;
+                string fieldName = value.GetType().Name;
                 // The type name must match a FieldKindSelector name exactly, or Enum.Parse throws;
                 // a null value throws before that.
-                Selector = (FieldKindSelector)Enum.Parse(typeof(FieldKindSelector), s);
+                Selector = (FieldKindSelector)Enum.Parse(typeof(FieldKindSelector), fieldName);
             }
             get { return _OneField; }
         }
