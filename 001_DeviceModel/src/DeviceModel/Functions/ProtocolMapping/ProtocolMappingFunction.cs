@@ -3,7 +3,6 @@ namespace DeviceModel.Functions.ProtocolMapping
     public enum Connectionstate
     {
         Idle,
-        New = Idle, // the initial state, as ProtocolMappingService names it
         Active,
         Aborted,
         Disposed

@@ -160,7 +160,7 @@ namespace DeviceModel.Functions.ProtocolMapping
         #region Special Private
         /// <summary>
         /// Runs the activation control loop. It purges disposed connections, then activates at most
-        /// one waiting New connection in FIFO order. This happens only while the number of Active
+        /// one waiting Idle connection in FIFO order. This happens only while the number of Active
         /// connections is below MaxParallelModuleTransactions, and the channel's own Active count
         /// is below MaxParallelChannelTransactions; a limit of 0 means unlimited. Example: with a
         /// module limit of 2 and two Active connections, nothing is activated until one of them
@@ -200,9 +200,9 @@ namespace DeviceModel.Functions.ProtocolMapping
 
                         // check if we have already the maximum number of active connections to one single channel (device)
                         int activeConnectionOnOneChannel = this._openConnections.Count(connection => connection.Value.ConnectionState == Connectionstate.Active && connection.Value.ChannelIdentification == nextConnection.ChannelIdentification);
-                        // Only connections still in the New state are activated. Active, aborted
+                        // Only connections still in the Idle state are activated. Active, aborted
                         // or closed entries stay in the queue and are passed over.
-                        if (nextConnection.ConnectionState == Connectionstate.New) // not to disposed
+                        if (nextConnection.ConnectionState == Connectionstate.Idle) // not to disposed
                         {
                             // check the limit of active connections on this channel
                             if ((activeConnectionOnOneChannel < this.MaxParallelChannelTransactions) || (this.MaxParallelChannelTransactions == 0))
@@ -256,7 +256,7 @@ namespace DeviceModel.Functions.ProtocolMapping
 
 
         /// <summary>
-        /// Only New or Active connections can be aborted. Unknown handles or connections in any
+        /// Only Idle or Active connections can be aborted. Unknown handles or connections in any
         /// other state get InvalidConnectionHandleException. A response is always sent.
         /// </summary>
         void ICommunicationManagementServer.AbortConnectionRequest(int requestId, ConnectionHandle handle, AbortRequestParameters parameters)
@@ -268,7 +268,7 @@ namespace DeviceModel.Functions.ProtocolMapping
             
             if (this._openConnections.ContainsKey(handle))
             {
-                if ((this._openConnections[handle].ConnectionState == Connectionstate.New) || (this._openConnections[handle].ConnectionState == Connectionstate.Active))
+                if ((this._openConnections[handle].ConnectionState == Connectionstate.Idle) || (this._openConnections[handle].ConnectionState == Connectionstate.Active))
                 {
                     // Do abort existing connection
                     this._openConnections[handle].Abort(false);
@@ -789,11 +789,11 @@ namespace DeviceModel.Functions.ProtocolMapping
 
             // check if connection handle is valid
             /// @req MITSPRI0034: Send Transaction Requests if connection handle was previously open
-            if (this._openConnections.ContainsKey(handle) && ((this._openConnections[handle].ConnectionState == Connectionstate.New) || (this._openConnections[handle].ConnectionState == Connectionstate.Active)))
+            if (this._openConnections.ContainsKey(handle) && ((this._openConnections[handle].ConnectionState == Connectionstate.Idle) || (this._openConnections[handle].ConnectionState == Connectionstate.Active)))
             {
                 // do execute transaction only if the connection is still active
                 LogTrace.Communication.Call(this, "Connection.ExecuteTransactionsRequest", requestId, transactions);
-                // The request is forwarded for both New and Active connections. Whether it
+                // The request is forwarded for both Idle and Active connections. Whether it
                 // actually runs depends on the connection being activated by the loop.
                 this._openConnections[handle].ExecuteTransactionsRequest(requestId, transactions);
                 /// @req MITSPRI0012: maximal parallel Channel transactions
@@ -925,7 +925,7 @@ namespace DeviceModel.Functions.ProtocolMapping
                 LogTrace.Method.Enter(this, context.RequestIdentifier, parentHandle);
 
                 // connection closing, abort existing connections
-                connectionCounterOpenConnections = this._openConnections.Count(connection => connection.Value.ConnectionState == Connectionstate.New || connection.Value.ConnectionState == Connectionstate.Active);
+                connectionCounterOpenConnections = this._openConnections.Count(connection => connection.Value.ConnectionState == Connectionstate.Idle || connection.Value.ConnectionState == Connectionstate.Active);
                 if (connectionCounterOpenConnections > 0)
                 {
                     this._messagingServer.ShowErrorMessageRequest(context.RequestIdentifier, LocalizedStrings.ProtocolMapping_CloseConnection_Title, LocalizedStrings.ProtocolMapping_CloseConnection_AbortChildConnections);
@@ -1131,7 +1131,7 @@ namespace DeviceModel.Functions.ProtocolMapping
         #endregion
 
         /// <summary>
-        /// Aborts every child connection that is New or Active, and removes it from the activation
+        /// Aborts every child connection that is Idle or Active, and removes it from the activation
         /// queue so that TriggerActivationLoop never activates it afterwards. Connections in other
         /// states are left untouched. Entries stay in _openConnections until the loop purges them
         /// once they are Disposed.
@@ -1146,7 +1146,7 @@ namespace DeviceModel.Functions.ProtocolMapping
 
             foreach (ConnectionHandle key in keys)
             {
-                if ((this._openConnections[key].ConnectionState == Connectionstate.New) || (this._openConnections[key].ConnectionState == Connectionstate.Active))
+                if ((this._openConnections[key].ConnectionState == Connectionstate.Idle) || (this._openConnections[key].ConnectionState == Connectionstate.Active))
                 {
                     _openConnections[key].Abort(true);
                     _waitingConnectionActivation.RemoveAll(c => c == key);
