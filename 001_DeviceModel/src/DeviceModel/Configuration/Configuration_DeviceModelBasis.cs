@@ -74,8 +74,8 @@ namespace DeviceModel.Configuration
                             { GeneralStatusCode.PARTIAL_RESPONSE,
                                 new RetryBehavior(GeneralStatusCode.PARTIAL_RESPONSE, ActionOnError.Abort, 10, 300)},
 
-                            { 255,
-                                new RetryBehavior(255, ActionOnError.Abort, 10, 500)},
+                            { GeneralStatusCode.GENERAL_ERROR,
+                                new RetryBehavior(GeneralStatusCode.GENERAL_ERROR, ActionOnError.Abort, 10, 500)},
                         }
                 },
                 { "CIPCommmandStatus",
