@@ -128,11 +128,11 @@ namespace ZenbeFen.Components.CoDIA.DeviceModel
 
             // Same key extraction as above, e.g. "Status.Scan.Timeout" gives "Timeout". Values
             // that are not Int32 are left out of the configuration.
-            var getScanServiceErrorCodeConfiguration =
+            var scanRetryBehaviorConfiguration =
                 Configuration_DeviceModelBasis.GetScanServiceErrorCodeConfiguration(GetModuleAttributes("^\\s*Status\\.Scan\\.(?<attrName>[A-Za-z0-9\\.]+?)$"));
 
             // create services...
-            ChildScanService = new ChildScanService(getScanServiceErrorCodeConfiguration);
+            ChildScanService = new ChildScanService(scanRetryBehaviorConfiguration);
         }
 
         /// <summary>
