@@ -865,8 +865,7 @@ namespace DeviceModel.Functions.ChannelSubTopology
             // This expects the node to carry a slaveAddress attribute. The indexer yields null
             // when the attribute is missing.
             addressNode.Attributes["slaveAddress"].Value = childAddress;
-            xml = XmlToString(xmlDoc);
-            return xml;
+            return XmlToString(xmlDoc);
         }
 
         /// <summary>

@@ -185,8 +185,7 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
                         }
                         else
                         {
-                            CoDIA.BasicDataTypes.LocalizedStringValue localizedMessage = null;
-                            localizedMessage = Localization.LocalizedStrings.ProtocolMapping_Translation_CIPGeneralStatus(dataExchangeResponse.ServiceResponse.statusCode);
+                            CoDIA.BasicDataTypes.LocalizedStringValue localizedMessage = Localization.LocalizedStrings.ProtocolMapping_Translation_CIPGeneralStatus(dataExchangeResponse.ServiceResponse.statusCode);
                             retVal = this.DetermineBehavior(BehaviorGroup.CIPGeneralStatus, dataExchangeResponse.ServiceResponse.statusCode, localizedMessage);
                         }
                     }
@@ -347,8 +346,7 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
                 // in this case we need to get the new retryBehavior with the new code
                 if (group == BehaviorGroup.CIPDeadReason && retryBehavior == this._retryBehaviorConfiguration.DefaultRetryBehavior)
                 {
-                    var retryBehavior2 = this._retryBehaviorConfiguration.GetRetryBehavior(BehaviorGroup.CIPCommmandStatus, (int)CIPCommandStatus.Dead);
-                    retryBehavior = retryBehavior2;
+                    retryBehavior = this._retryBehaviorConfiguration.GetRetryBehavior(BehaviorGroup.CIPCommmandStatus, (int)CIPCommandStatus.Dead);
                 }
 
                 // With MaxRetryCount 3, counters 0, 1 and 2 retry, so the fourth failure is final.

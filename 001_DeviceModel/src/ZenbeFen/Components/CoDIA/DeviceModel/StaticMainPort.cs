@@ -153,8 +153,7 @@ namespace ZenbeFen.Components.CoDIA.DeviceModel
             else if (portAliasName == DtmAccessServicePortAlias &&
                      requestedService == typeof(IDtmAccessServer))
             {
-                var dtmAccessClient = new global::CoDIA.Services.Implementation.Clients.Extension.Fdt.Topology.DtmAccessService.DtmAccessClient();
-                return dtmAccessClient;
+                return new global::CoDIA.Services.Implementation.Clients.Extension.Fdt.Topology.DtmAccessService.DtmAccessClient();
             }
             else if (portAliasName == ProgressInformationPortAlias &&
                      requestedService == typeof(IProgressInformationServer))
