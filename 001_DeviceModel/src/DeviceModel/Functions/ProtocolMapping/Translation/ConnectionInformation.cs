@@ -23,7 +23,7 @@ namespace DeviceModel.Functions.ProtocolMapping.Translation
         /// </summary>
         public ConnectionInformation(string channelIdentification)
         {
-            this.InstanceId = Convert.ToByte(this.GetChannelNumber(channelIdentification));
+            this.InstanceId = this.GetChannelNumber(channelIdentification);
             this.LongAddress = null;
         }
 

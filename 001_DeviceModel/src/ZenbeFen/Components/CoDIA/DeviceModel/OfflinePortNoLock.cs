@@ -64,13 +64,12 @@ public OfflinePortNoLock() : base(false) {
 			context.ExecutionState = global::CoDIA.Infrastructure.AsynchronousExecution.SequenceContext.SequenceExecutionState.Finished;
 		}
 		/// <summary>
-		/// The proxy is the delegate handed to the coroutine runner; it unpacks SequenceParameters
-		/// before calling the body, though activation takes no parameters.
+		/// The proxy is the delegate handed to the coroutine runner; activation takes no
+		/// parameters, so it calls the body directly.
 		/// </summary>
 		[SequenceImplementationFound]
 		[SynchronousExecutionAllowed()]
 		private void Sequence_ActivateOfflinePort_Proxy_60a487b4(SequenceContext context) {
-			object[] array = context.SequenceParameters;
 			this.Sequence_ActivateOfflinePort_Impl_60a487b4(context);
 		}
 		/// <summary>
@@ -116,7 +115,6 @@ public OfflinePortNoLock() : base(false) {
 		[SynchronousExecutionAllowed()]
 		[SequenceImplementationFound]
 		private void Sequence_DeactivateOfflinePort_Proxy_f9ca9d0a(SequenceContext context) {
-			object[] array = context.SequenceParameters;
 			this.Sequence_DeactivateOfflinePort_Impl_f9ca9d0a(context);
 		}
 		/// <summary>
