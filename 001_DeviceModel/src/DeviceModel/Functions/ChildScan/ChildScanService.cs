@@ -404,7 +404,7 @@ namespace DeviceModel.Functions.ChildScan
                 progressCurrentSection = 0;
 
 
-                // prepare two (Wait Queues) - one for execution and another for waiting as per _communicationScanActiveRequests
+                // prepare two (Wait Queues) - one for execution and another for waiting as per _communicationScanPendingRequestQueue
                 if (_communicationScanPendingRequestQueue.Count > 0)
                 {
                     // put into waiting queue
