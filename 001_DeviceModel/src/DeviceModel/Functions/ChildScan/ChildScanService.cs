@@ -314,7 +314,7 @@ namespace DeviceModel.Functions.ChildScan
             uint progressStep = default(uint);
             uint progressCurrentSection = default(uint);
             string openConnectionName = default(string);
-            int channelIndex = default(int);
+            int clientReference = default(int);
             DeviceModel.Configuration.ScanOpenRequestParameters scanOpenRequestParameters = default(DeviceModel.Configuration.ScanOpenRequestParameters);
             FoundDevicesInformation foundDeviceInformation = default(FoundDevicesInformation);
             HartFoundDevicesInformation hartFoundDevicesInformation = default(HartFoundDevicesInformation);
@@ -340,7 +340,7 @@ namespace DeviceModel.Functions.ChildScan
                 hartFoundDevicesInformation = (HartFoundDevicesInformation)context.PopObject();
                 foundDeviceInformation = (FoundDevicesInformation)context.PopObject();
                 scanOpenRequestParameters = (DeviceModel.Configuration.ScanOpenRequestParameters)context.PopObject();
-                channelIndex = (int)context.PopObject();
+                clientReference = (int)context.PopObject();
                 openConnectionName = (string)context.PopObject();
                 progressCurrentSection = (uint)context.PopObject();
                 progressStep = (uint)context.PopObject();
@@ -361,7 +361,7 @@ namespace DeviceModel.Functions.ChildScan
                 context.PushObject(progressStep);
                 context.PushObject(progressCurrentSection);
                 context.PushObject(openConnectionName);
-                context.PushObject(channelIndex);
+                context.PushObject(clientReference);
                 context.PushObject(scanOpenRequestParameters);
                 context.PushObject(foundDeviceInformation);
                 context.PushObject(hartFoundDevicesInformation);
@@ -510,11 +510,11 @@ namespace DeviceModel.Functions.ChildScan
                 openConnectionName = string.Format("SCAN_{0}_{1}", parameters.ChannelIdentifier, guid.ToString());
                 // Passed as the client reference of the open request. The parent reflects it back
                 // in its notifications for this connection.
-                channelIndex = 0;
+                clientReference = 0;
                 scanOpenRequestParameters = new DeviceModel.Configuration.ScanOpenRequestParameters(parameters.ChannelIdentifier, _retryBehaviorConfiguration);
 
                 // open connection
-                _parentServer.OpenConnectionRequest(context.RequestIdentifier, channelIndex, openConnectionName, scanOpenRequestParameters);
+                _parentServer.OpenConnectionRequest(context.RequestIdentifier, clientReference, openConnectionName, scanOpenRequestParameters);
 
                 if (WaitForSequenceResponse(context, 4)) { storeSequenceState(); return; }
 
