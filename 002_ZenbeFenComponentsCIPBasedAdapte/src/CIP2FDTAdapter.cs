@@ -563,8 +563,8 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                     // The gateway always gets client reference 1 and CONNECTION_NAME, whatever the
                     // caller sent. The caller's name and reference are used only for the handle
                     // returned to it.
-                    LogTrace.Communication.Call(this, "Server.OpenConnectionRequest", 1, CONNECTION_NAME, parameters);
-                    ((ICommunicationManagementServer)(_server)).OpenConnectionRequest(context.RequestIdentifier, 1, CONNECTION_NAME, parameters);
+                    LogTrace.Communication.Call(this, "Server.OpenConnectionRequest", CONNECTION_CLIENT_ID, CONNECTION_NAME, parameters);
+                    ((ICommunicationManagementServer)(_server)).OpenConnectionRequest(context.RequestIdentifier, CONNECTION_CLIENT_ID, CONNECTION_NAME, parameters);
                     context.Yield();
                     if (context.WaitForResponse(1))
                     {
