@@ -28,7 +28,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Ports
 	/// MainPort of CIP to FDT MessageAdapter for connecting a CIP Devicetype with DTM
 	/// </summary>
 	[StaticMainPort()]
-	[RequiredService("t_DtmBusinessObject", "PORT_MESSAGING", "Messaging", typeof(IMessagingServer))]
+	[RequiredService("t_DtmBusinessObject", "PORT_MESSAGING", CIPBasedAdapterMainPort.MessagingPortAlias, typeof(IMessagingServer))]
 	[RequiredService("t_FdtParameterAdapter", "PORT_BUSPARAMETER", CIPBasedAdapterMainPort.ParameterAdapterDataPortAlias, typeof(IBaseSubscriptionServer))]
 	[RequiredService("t_FdtParameterAdapter", "PORT_BUSPARAMETER", CIPBasedAdapterMainPort.ParameterAdapterDataPortAlias, typeof(IDataAccessServer))]
 	[OptionallyRequiredService("t_DtmBusinessObject", "PORT_PARENTCOMMUNICATION", "CIPBasedAdapterMainPort", typeof(ITransactionManagementServer))]
