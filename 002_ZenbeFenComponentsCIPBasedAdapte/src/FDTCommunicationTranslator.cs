@@ -157,7 +157,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 data = CIPXMLTransformer.ParseTransactionRequest(parameters);
                 // Set on the success path only; the catch block replaces it so the client always
                 // gets exactly one response for this requestId.
-                resultException = (CoDIAException)CoDIAException.Success;
+                resultException = CoDIAException.Success;
             }
             catch (Exception e)
             {
@@ -192,7 +192,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 data = CIPXMLTransformer.ParseAbortConnectionRequest(parameters);
                 // As in TransactionRequestRequest, the client always receives a response, with
                 // null data when parsing failed.
-                resultException = (CoDIAException)CoDIAException.Success;
+                resultException = CoDIAException.Success;
             }
             catch (Exception e)
             {

@@ -62,13 +62,13 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Ports
         protected override void Sequence_ActivatePort(CoDIA.Infrastructure.AsynchronousExecution.SequenceContext context)
         {
             CoDIA.Infrastructure.AsynchronousExecution.Implementation.SequenceFunction sequenceFunction = new CoDIA.Infrastructure.AsynchronousExecution.Implementation.SequenceFunction(Sequence_ActivatePort_Proxy_967b81c5);
-            if (((object)(context)) == null)
+            if (context == null)
             {
                 context = new CoDIA.Infrastructure.AsynchronousExecution.SequenceContext();
             }
             if (context.IsDisposed())
             {
-                throw new System.ObjectDisposedException("SequenceContext", "Sequence execution is already finished and SequenceContext object is disposed. Re-create the SequenceContext object or set it to null to start sequence again.");;
+                throw new System.ObjectDisposedException("SequenceContext", "Sequence execution is already finished and SequenceContext object is disposed. Re-create the SequenceContext object or set it to null to start sequence again.");
             }
             context.ContextInformation.SequenceFunction = sequenceFunction;
             object[] sequenceParameters = new object[0];
@@ -120,13 +120,13 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Ports
         protected override void Sequence_DeactivatePort(CoDIA.Infrastructure.AsynchronousExecution.SequenceContext context)
         {
             CoDIA.Infrastructure.AsynchronousExecution.Implementation.SequenceFunction sequenceFunction = new CoDIA.Infrastructure.AsynchronousExecution.Implementation.SequenceFunction(Sequence_DeactivatePort_Proxy_e7dc1594);
-            if (((object)(context)) == null)
+            if (context == null)
             {
                 context = new CoDIA.Infrastructure.AsynchronousExecution.SequenceContext();
             }
             if (context.IsDisposed())
             {
-                throw new System.ObjectDisposedException("SequenceContext", "Sequence execution is already finished and SequenceContext object is disposed. Re-create the SequenceContext object or set it to null to start sequence again.");;
+                throw new System.ObjectDisposedException("SequenceContext", "Sequence execution is already finished and SequenceContext object is disposed. Re-create the SequenceContext object or set it to null to start sequence again.");
             }
             context.ContextInformation.SequenceFunction = sequenceFunction;
             object[] sequenceParameters = new object[0];
