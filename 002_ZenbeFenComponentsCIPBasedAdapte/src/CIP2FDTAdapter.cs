@@ -281,10 +281,10 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                     context.PushObject(fdtReponse);
                     context.PushObject(_userLocals);
                     // sequence input parameters that were changed
-                    ((object[])(context.SequenceParameters))[0] = requestId;
-                    ((object[])(context.SequenceParameters))[1] = handle;
-                    ((object[])(context.SequenceParameters))[2] = lockReference;
-                    ((object[])(context.SequenceParameters))[3] = transactions;
+                    context.SequenceParameters[0] = requestId;
+                    context.SequenceParameters[1] = handle;
+                    context.SequenceParameters[2] = lockReference;
+                    context.SequenceParameters[3] = transactions;
                     // The parameters are written back so that the proxy re-creates the same
                     // arguments on resume.
                     return;
@@ -398,7 +398,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
         /// A sequenced method for 'ProtectConnectionRequest'.
         /// </summary>
         /// <remarks>
-        /// This sequence sends an RPC: '((ICommunicationManagementServer)_server).ProtectConnectionRequest'.
+        /// This sequence sends an RPC: '_server.ProtectConnectionRequest'.
         /// This sequence waits for an RPC: 'ProtectConnectionResponse'.
         /// This sequence sends an RPC: 'ProtectConnectionResponse'.
         /// </remarks>
@@ -423,21 +423,21 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 }
                 // Protection applies to the host connection, not to the caller's handle.
                 LogTrace.Communication.Call(this, "Server.ProtectConnectionRequest", context.RequestIdentifier, _hostConnectionHandle);                
-                ((ICommunicationManagementServer)(this._server)).ProtectConnectionRequest(context.RequestIdentifier, this._hostConnectionHandle);
+                this._server.ProtectConnectionRequest(context.RequestIdentifier, this._hostConnectionHandle);
                 context.Yield();
                 if (context.WaitForResponse(1))
                 {
                     // local variables that were saved on context stack
                     context.PushObject(_userLocals);
                     // sequence input parameters that were changed
-                    ((object[])(context.SequenceParameters))[0] = requestId;
-                    ((object[])(context.SequenceParameters))[1] = handle;
+                    context.SequenceParameters[0] = requestId;
+                    context.SequenceParameters[1] = handle;
                     return;
                 }
                 context.BreakAfterYield = true;
             }
             LogTrace.Communication.Call(this, "Client.ProtectConnectionResponse", context.ExecutionResult.Result.ResponseCode, handle);
-            ((ICommunicationManagementClient)(this._client)).ProtectConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, handle);
+            this._client.ProtectConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, handle);
             context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
         }
 
@@ -564,7 +564,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                     // caller sent. The caller's name and reference are used only for the handle
                     // returned to it.
                     LogTrace.Communication.Call(this, "Server.OpenConnectionRequest", CONNECTION_CLIENT_ID, CONNECTION_NAME, parameters);
-                    ((ICommunicationManagementServer)(_server)).OpenConnectionRequest(context.RequestIdentifier, CONNECTION_CLIENT_ID, CONNECTION_NAME, parameters);
+                    _server.OpenConnectionRequest(context.RequestIdentifier, CONNECTION_CLIENT_ID, CONNECTION_NAME, parameters);
                     context.Yield();
                     if (context.WaitForResponse(1))
                     {
@@ -577,11 +577,11 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                         context.PushObject(errorMessage);
                         context.PushObject(_userLocals);
                         // sequence input parameters that were changed
-                        ((object[])(context.SequenceParameters))[0] = requestId;
-                        ((object[])(context.SequenceParameters))[1] = clientReference;
-                        ((object[])(context.SequenceParameters))[2] = connectionName;
-                        ((object[])(context.SequenceParameters))[3] = parameters;
-                        ((object[])(context.SequenceParameters))[4] = handleError;
+                        context.SequenceParameters[0] = requestId;
+                        context.SequenceParameters[1] = clientReference;
+                        context.SequenceParameters[2] = connectionName;
+                        context.SequenceParameters[3] = parameters;
+                        context.SequenceParameters[4] = handleError;
                         return;
                     }
                     context.BreakAfterYield = true;
@@ -631,11 +631,11 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                         context.PushObject(errorMessage);
                         context.PushObject(_userLocals);
                         // sequence input parameters that were changed
-                        ((object[])(context.SequenceParameters))[0] = requestId;
-                        ((object[])(context.SequenceParameters))[1] = clientReference;
-                        ((object[])(context.SequenceParameters))[2] = connectionName;
-                        ((object[])(context.SequenceParameters))[3] = parameters;
-                        ((object[])(context.SequenceParameters))[4] = handleError;
+                        context.SequenceParameters[0] = requestId;
+                        context.SequenceParameters[1] = clientReference;
+                        context.SequenceParameters[2] = connectionName;
+                        context.SequenceParameters[3] = parameters;
+                        context.SequenceParameters[4] = handleError;
                         return;
                     }
                     // The message answer was already available, so execution continues straight to
@@ -655,7 +655,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
             // The adapter handle is created whether the open succeeded or failed.
             _adapterConnectionHandle = new ProtocolConnectionHandle(connectionName, clientReference);
             LogTrace.Communication.Call(this, "Client.OpenConnectionResponse", oException, _adapterConnectionHandle, oResponseParameters);
-            ((ICommunicationManagementClient)(_client)).OpenConnectionResponse(requestId, oException, _adapterConnectionHandle, oResponseParameters);
+            _client.OpenConnectionResponse(requestId, oException, _adapterConnectionHandle, oResponseParameters);
             context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
         }
 
@@ -751,7 +751,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 cipCloseResponseParameters = null;
 
                 LogTrace.Communication.Call(this, "Server.CloseConnectionRequest", this._hostConnectionHandle, parameters);
-                ((ICommunicationManagementServer)(this._server)).CloseConnectionRequest(context.RequestIdentifier, this._hostConnectionHandle, parameters);
+                this._server.CloseConnectionRequest(context.RequestIdentifier, this._hostConnectionHandle, parameters);
                 context.Yield();
                 if (context.WaitForResponse(1))
                 {
@@ -759,9 +759,9 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                     context.PushObject(cipCloseResponseParameters);
                     context.PushObject(_userLocals);
                     // sequence input parameters that were changed
-                    ((object[])(context.SequenceParameters))[0] = requestId;
-                    ((object[])(context.SequenceParameters))[1] = handle;
-                    ((object[])(context.SequenceParameters))[2] = parameters;
+                    context.SequenceParameters[0] = requestId;
+                    context.SequenceParameters[1] = handle;
+                    context.SequenceParameters[2] = parameters;
                     return;
                 }
                 context.BreakAfterYield = true;
@@ -771,7 +771,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
             // result is passed on only through the response code.
             cipCloseResponseParameters = new CIPCloseResponseParameters();
             LogTrace.Communication.Call(this, "Client.CloseConnectionResponse", context.ExecutionResult.Result.ResponseCode, cipCloseResponseParameters);
-            ((ICommunicationManagementClient)(this._client)).CloseConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, cipCloseResponseParameters);
+            this._client.CloseConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, cipCloseResponseParameters);
 
             // The clear comes after the client response, so the host handle is still set while the
             // reply is sent.
@@ -840,7 +840,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 cipCloseResponseParameters = null;
 
                 LogTrace.Communication.Call(this, "Server.CloseConnectionRequest", this._hostConnectionHandle, parameters);
-                ((ICommunicationManagementServer)(this._server)).CloseConnectionRequest(context.RequestIdentifier, this._hostConnectionHandle, parameters);
+                this._server.CloseConnectionRequest(context.RequestIdentifier, this._hostConnectionHandle, parameters);
                 context.Yield();
                 if (context.WaitForResponse(1))
                 {
@@ -848,9 +848,9 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                     context.PushObject(cipCloseResponseParameters);
                     context.PushObject(_userLocals);
                     // sequence input parameters that were changed
-                    ((object[])(context.SequenceParameters))[0] = requestId;
-                    ((object[])(context.SequenceParameters))[1] = handle;
-                    ((object[])(context.SequenceParameters))[2] = parameters;
+                    context.SequenceParameters[0] = requestId;
+                    context.SequenceParameters[1] = handle;
+                    context.SequenceParameters[2] = parameters;
                     return;
                 }
                 context.BreakAfterYield = true;
@@ -858,7 +858,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
 
             cipCloseResponseParameters = new CIPCloseResponseParameters();
             LogTrace.Communication.Call(this, "Client.CloseConnectionResponse", context.ExecutionResult.Result.ResponseCode, cipCloseResponseParameters);
-            ((ICommunicationManagementClient)(this._client)).CloseConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, cipCloseResponseParameters);
+            this._client.CloseConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, cipCloseResponseParameters);
 
             _hostConnectionHandle = null;
             _hostCommunicationReference = string.Empty;
@@ -941,16 +941,16 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                     throw new ExecutionFinishedException();
                 }
                 LogTrace.Communication.Call(this, "Server.AbortConnectionRequest", _hostConnectionHandle, parameters);
-                ((ICommunicationManagementServer)(_server)).AbortConnectionRequest(context.RequestIdentifier, _hostConnectionHandle, parameters);
+                _server.AbortConnectionRequest(context.RequestIdentifier, _hostConnectionHandle, parameters);
                 context.Yield();
                 if (context.WaitForResponse(1))
                 {
                     // local variables that were saved on context stack
                     context.PushObject(_userLocals);
                     // sequence input parameters that were changed
-                    ((object[])(context.SequenceParameters))[0] = requestId;
-                    ((object[])(context.SequenceParameters))[1] = handle;
-                    ((object[])(context.SequenceParameters))[2] = parameters;
+                    context.SequenceParameters[0] = requestId;
+                    context.SequenceParameters[1] = handle;
+                    context.SequenceParameters[2] = parameters;
                     return;
                 }
                 context.BreakAfterYield = true;
@@ -959,7 +959,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
             // The reply itself always carries new, empty AbortResponseParameters.
             _hostConnectionHandle = null;
             LogTrace.Communication.Call(this, "Client.AbortConnectionResponse", context.ExecutionResult.Result.ResponseCode, new AbortResponseParameters());
-            ((ICommunicationManagementClient)(_client)).AbortConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, new AbortResponseParameters());
+            _client.AbortConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, new AbortResponseParameters());
             _adapterConnectionHandle = null;
             context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
         }
@@ -1031,21 +1031,21 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                     throw new ExecutionFinishedException();
                 }
                 LogTrace.Communication.Call(this, "Server.AbortConnectionRequest", _hostConnectionHandle);
-                ((ICommunicationManagementServer)(_server)).UnprotectConnectionRequest(context.RequestIdentifier, _hostConnectionHandle);
+                _server.UnprotectConnectionRequest(context.RequestIdentifier, _hostConnectionHandle);
                 context.Yield();
                 if (context.WaitForResponse(1))
                 {
                     // local variables that were saved on context stack
                     context.PushObject(_userLocals);
                     // sequence input parameters that were changed
-                    ((object[])(context.SequenceParameters))[0] = requestId;
-                    ((object[])(context.SequenceParameters))[1] = handle;
+                    context.SequenceParameters[0] = requestId;
+                    context.SequenceParameters[1] = handle;
                     return;
                 }
                 context.BreakAfterYield = true;
             }
             LogTrace.Communication.Call(this, "Client.AbortConnectionResponse", context.ExecutionResult.Result.ResponseCode, handle);
-            ((ICommunicationManagementClient)(_client)).UnprotectConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, handle);
+            _client.UnprotectConnectionResponse(requestId, context.ExecutionResult.Result.ResponseCode, handle);
             context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
         }
 
@@ -1104,17 +1104,17 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 {
                     throw new ExecutionFinishedException();
                 }
-                ((ICommunicationManagementServer)(this._server)).RegisterRequest(context.RequestIdentifier);
+                this._server.RegisterRequest(context.RequestIdentifier);
                 context.Yield();
                 if (context.WaitForResponse(1))
                 {
                     // sequence input parameters that were changed
-                    ((object[])(context.SequenceParameters))[0] = requestId;
+                    context.SequenceParameters[0] = requestId;
                     return;
                 }
                 context.BreakAfterYield = true;
             }
-            ((ICommunicationManagementClient)(this._client)).RegisterResponse(requestId, context.ExecutionResult.Result.ResponseCode);
+            this._client.RegisterResponse(requestId, context.ExecutionResult.Result.ResponseCode);
             context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
         }
 
@@ -1172,17 +1172,17 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 {
                     throw new ExecutionFinishedException();
                 }
-                ((ICommunicationManagementServer)(this._server)).UnregisterRequest(context.RequestIdentifier);
+                this._server.UnregisterRequest(context.RequestIdentifier);
                 context.Yield();
                 if (context.WaitForResponse(1))
                 {
                     // sequence input parameters that were changed
-                    ((object[])(context.SequenceParameters))[0] = requestId;
+                    context.SequenceParameters[0] = requestId;
                     return;
                 }
                 context.BreakAfterYield = true;
             }
-            ((ICommunicationManagementClient)(this._client)).UnregisterResponse(requestId, context.ExecutionResult.Result.ResponseCode);
+            this._client.UnregisterResponse(requestId, context.ExecutionResult.Result.ResponseCode);
             context.ExecutionState = SequenceContext.SequenceExecutionState.Finished;
         }
 
@@ -1224,7 +1224,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
         {
             if (handle != null && _hostConnectionHandle != null && _hostConnectionHandle == handle)
             {
-                ((ICommunicationManagementClient)(this._client)).ConnectionClosingNotification(this._adapterConnectionHandle);
+                this._client.ConnectionClosingNotification(this._adapterConnectionHandle);
             }
             else
             {
@@ -1240,7 +1240,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
         {
             if (handle != null && _hostConnectionHandle != null && _hostConnectionHandle == handle)
             {
-                ((ICommunicationManagementClient)(this._client)).ConnectionAbortedNotification(this._adapterConnectionHandle, parameters);
+                this._client.ConnectionAbortedNotification(this._adapterConnectionHandle, parameters);
                 _adapterConnectionHandle = null;
             }
             else
