@@ -493,14 +493,13 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 handleError = true;
             }
 
-            bool addSystemTagToOpenConnectionRequest = AddSystemTagToOpenConnectionRequest;
             // Only active communication is supported, and other types fail the contract before
             // anything is sent.
             if (((CIPOpenRequestParameters)parameters).CIPType != CommunicationType.Active)
             {
                 DbC.Fail(this, "unsupported communication type: " + ((CIPOpenRequestParameters)parameters).CIPType);
             }
-            FdtOpenRequestParameters openRequestParameters = CIPXMLTransformer.BuildOpenConnectionRequest((CIPOpenRequestParameters)parameters, RequiredProtocol, addSystemTagToOpenConnectionRequest);
+            FdtOpenRequestParameters openRequestParameters = CIPXMLTransformer.BuildOpenConnectionRequest((CIPOpenRequestParameters)parameters, RequiredProtocol, AddSystemTagToOpenConnectionRequest);
             // The build result must not be null, because the sequence forwards it without further
             // checks.
             DbC.RequireParameterNotNull(this, openRequestParameters);

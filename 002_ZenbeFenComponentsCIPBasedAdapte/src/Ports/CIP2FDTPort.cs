@@ -207,7 +207,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Ports
         {
             // The sequence takes no parameters; this proxy only hands the context to the
             // implementation.
-            object[] actualSequenceParameters = context.SequenceParameters;
             Sequence_ActivatePort_Impl_20082263(context);
             return;
         }
@@ -294,7 +293,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Ports
         [SynchronousExecutionAllowed()]
         private void Sequence_DeactivatePort_Proxy_64e43c84(SequenceContext context)
         {
-            object[] actualSequenceParameters = context.SequenceParameters;
             Sequence_DeactivatePort_Impl_64e43c84(context);
             return;
         }

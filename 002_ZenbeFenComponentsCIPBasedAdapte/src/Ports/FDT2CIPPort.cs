@@ -79,7 +79,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Ports
         [CoDIA.Infrastructure.AsynchronousExecution.SynchronousExecutionAllowedAttribute()]
         private void Sequence_ActivatePort_Proxy_967b81c5(CoDIA.Infrastructure.AsynchronousExecution.SequenceContext context)
         {
-            object[] sParams = context.SequenceParameters;
             Sequence_ActivatePort_Impl_967b81c5(context);
         }
 
@@ -137,7 +136,6 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Ports
         [CoDIA.Infrastructure.AsynchronousExecution.SynchronousExecutionAllowedAttribute()]
         private void Sequence_DeactivatePort_Proxy_e7dc1594(CoDIA.Infrastructure.AsynchronousExecution.SequenceContext context)
         {
-            object[] sParams = context.SequenceParameters;
             Sequence_DeactivatePort_Impl_e7dc1594(context);
         }
 

@@ -35,8 +35,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter.XMLObjects
 
 		public static FDT CreateTransactionRequest(CIPTransactionRequestBase transactionRequest)
 		{
-			FDT fdt = new FDT(transactionRequest);
-			return fdt;
+			return new FDT(transactionRequest);
 		}
 
 		public static FDT CreateAbort(string communicationReference)
