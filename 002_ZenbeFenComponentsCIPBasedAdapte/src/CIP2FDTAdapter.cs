@@ -142,7 +142,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter
                 _server = value;
                 // Setting the server counts as initialization only if the client is already known,
                 // so the client has to be set first.
-                _bInitialized = (_client == null ? false : true);
+                _bInitialized = (_client != null);
             }
         }
 
