@@ -173,7 +173,7 @@ namespace ZenbeFen.Components.CIPBasedAdapter.Ports
                 }
 
                 // get reference to topmost nodes and connect the bus parameters
-                mainPortDataset = ((AbstractPort)_mainPort).ModuleDataset as DataObjectContainerDatasetBase;
+                mainPortDataset = _mainPort.ModuleDataset as DataObjectContainerDatasetBase;
                 passToDataExchangeTable = new System.Collections.Hashtable();
                 // Keys are paths in the shared parameter store and values are paths in this
                 // module's dataset, so the device's bus address fields mirror the parameter
